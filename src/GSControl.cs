@@ -1,0 +1,40 @@
+using UnityEngine.PlayerLoop;
+using Michsky.UI.ModernUIPack;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Mouse sensitivity setting, loaded in Init and saved in PlayerPrefs.
+/// </summary>
+public class GSControl : MonoSingleton<GSControl>
+{
+    [Header("Mouse Sensitivity Setting")]
+    [SerializeField]
+    private SliderManager _sliderManager;
+    public float mouseSensitivity;
+    public const string MOUSESENSITIVITY_SETTING = "MouseSensSetting";
+
+    public override void Init()
+    {
+        // A missing key gives 0 sensitivity.
+        mouseSensitivity = PlayerPrefs.GetFloat(MOUSESENSITIVITY_SETTING);
+        _sliderManager.mainSlider.value = mouseSensitivity;
+    }
+    // Start is called before the first frame update
+    void Start()
+    {
+        //Slider Listeners
+        _sliderManager.onValueChanged.AddListener(value =>
+        {
+            // Changes are only kept in memory until SaveChanges writes them.
+            mouseSensitivity = value;
+        });
+    }
+
+    public void SaveChanges()
+    {
+        Debug.Log($"Control Settings Saved");
+        PlayerPrefs.SetFloat(MOUSESENSITIVITY_SETTING, mouseSensitivity);
+    }
+}
