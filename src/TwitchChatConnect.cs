@@ -19,6 +19,8 @@ public class TwitchChatConnect: ScriptableObject{
     private string lastLine;
     [SerializeField] private int logsIndex;
     [SerializeField] private bool isClearLogs = false;
+    [SerializeField] private string serverHost = "irc.chat.twitch.tv";
+    [SerializeField] private int serverPort = 6667;
     public List<string> logs = new List<string>();
 
 
@@ -40,7 +42,7 @@ public class TwitchChatConnect: ScriptableObject{
             }
             ClearLogs();
             tcpClient = new TcpClient();
-            await tcpClient.ConnectAsync("irc.chat.twitch.tv", 6667);
+            await tcpClient.ConnectAsync(serverHost, serverPort);
             // This StreamReader is used to read the messages from the chatroom. 
             streamReader = new StreamReader(tcpClient.GetStream());
             // This StreamWriter is used to send messages to the chatroom.

@@ -1,0 +1,150 @@
+// Stand-in for Unity Economy: the item catalog and player inventories kept in memory; the host loads both.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using Unity.Services.Authentication;
+using Unity.Services.Core;
+using Unity.Services.Economy.Model;
+
+namespace Unity.Services.Economy.Model
+{
+    public class JsonDeserializable
+    {
+        readonly JToken token;
+
+        internal JsonDeserializable(JToken token)
+        {
+            this.token = token;
+        }
+
+        public T GetAs<T>()
+        {
+            return token == null || token.Type == JTokenType.Null ? default(T) : token.ToObject<T>();
+        }
+    }
+
+    public class InventoryItemDefinition
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public JsonDeserializable CustomDataDeserializable { get; set; }
+    }
+
+    public class PlayersInventoryItem
+    {
+        public string PlayersInventoryItemId { get; set; }
+        public string InventoryItemId { get; set; }
+    }
+
+    public class GetInventoryResult
+    {
+        public List<PlayersInventoryItem> PlayersInventoryItems { get; set; }
+    }
+}
+
+namespace Unity.Services.Economy
+{
+    public class EconomyException : RequestFailedException
+    {
+        public EconomyException(int errorCode, string message) : base(errorCode, message)
+        {
+        }
+    }
+
+    public class EconomyConfiguration
+    {
+        readonly List<InventoryItemDefinition> items = new List<InventoryItemDefinition>();
+
+        public InventoryItemDefinition GetInventoryItem(string id)
+        {
+            return items.FirstOrDefault(i => i.Id == id);
+        }
+
+        public List<InventoryItemDefinition> GetInventoryItems()
+        {
+            return new List<InventoryItemDefinition>(items);
+        }
+
+        // Host hook: replaces the catalog with a JSON array of { "id", "name", "customData" }.
+        public void LoadCatalogJson(string json)
+        {
+            var loaded = new List<InventoryItemDefinition>();
+            foreach (JObject entry in JArray.Parse(json))
+            {
+                string id = (string)entry.GetValue("id", StringComparison.OrdinalIgnoreCase);
+                if (string.IsNullOrEmpty(id))
+                {
+                    throw new ArgumentException("Every catalog item needs an id.", nameof(json));
+                }
+                loaded.Add(new InventoryItemDefinition
+                {
+                    Id = id,
+                    Name = (string)entry.GetValue("name", StringComparison.OrdinalIgnoreCase),
+                    CustomDataDeserializable = new JsonDeserializable(entry.GetValue("customData", StringComparison.OrdinalIgnoreCase))
+                });
+            }
+            items.Clear();
+            items.AddRange(loaded);
+        }
+
+        internal void Clear()
+        {
+            items.Clear();
+        }
+    }
+
+    public class EconomyPlayerInventory
+    {
+        readonly Dictionary<string, List<PlayersInventoryItem>> inventories = new Dictionary<string, List<PlayersInventoryItem>>();
+
+        public async Task<GetInventoryResult> GetInventoryAsync()
+        {
+            await Task.Yield();
+            if (!AuthenticationService.Instance.IsSignedIn)
+            {
+                throw new EconomyException(401, "Cannot read the inventory: the player is not signed in.");
+            }
+            inventories.TryGetValue(AuthenticationService.Instance.PlayerId, out List<PlayersInventoryItem> items);
+            return new GetInventoryResult
+            {
+                PlayersInventoryItems = items != null ? new List<PlayersInventoryItem>(items) : new List<PlayersInventoryItem>()
+            };
+        }
+
+        // Host hook: the player's owned items; each id must be in the catalog.
+        public void SetInventory(string playerId, IEnumerable<string> inventoryItemIds)
+        {
+            var items = new List<PlayersInventoryItem>();
+            foreach (string id in inventoryItemIds)
+            {
+                if (EconomyService.Instance.Configuration.GetInventoryItem(id) == null)
+                {
+                    throw new ArgumentException("Item '" + id + "' is not in the catalog.", nameof(inventoryItemIds));
+                }
+                items.Add(new PlayersInventoryItem { PlayersInventoryItemId = Guid.NewGuid().ToString("N"), InventoryItemId = id });
+            }
+            inventories[playerId] = items;
+        }
+
+        internal void Clear()
+        {
+            inventories.Clear();
+        }
+    }
+
+    public class EconomyService
+    {
+        public static EconomyService Instance { get; } = new EconomyService();
+
+        public EconomyConfiguration Configuration { get; } = new EconomyConfiguration();
+        public EconomyPlayerInventory PlayerInventory { get; } = new EconomyPlayerInventory();
+
+        public static void Reset()
+        {
+            Instance.Configuration.Clear();
+            Instance.PlayerInventory.Clear();
+        }
+    }
+}
