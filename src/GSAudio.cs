@@ -73,9 +73,7 @@ public class GSAudio : MonoSingleton<GSAudio>
         }
         else
         {
-            // SetMainVolume also stores -80 into mainValue, so a disabled channel saves -80 as its
-            // level.
-            SetMainVolume(-80);
+            mixer.SetFloat(MIXER_MAIN, -80);
         }
         
         if (streamerActive)
@@ -84,7 +82,7 @@ public class GSAudio : MonoSingleton<GSAudio>
         }
         else
         {
-            SetStreamerVolume(-80);
+            mixer.SetFloat(MIXER_STREAMER, -80);
         }
         
         if (voiceChatActive)
@@ -93,7 +91,7 @@ public class GSAudio : MonoSingleton<GSAudio>
         }
         else
         {
-            SetVoiceChatVolume(-80);
+            mixer.SetFloat(MIXER_VOICE, -80);
         }
 
         inputDeviceLabel.text = "Default System Device";

@@ -35,6 +35,6 @@ public class GSControl : MonoSingleton<GSControl>
     public void SaveChanges()
     {
         Debug.Log($"Control Settings Saved");
-        PlayerPrefs.SetFloat(MOUSESENSITIVITY_SETTING, mouseSensitivity);
+        SettingsManager.SaveMouseSens(mouseSensitivity);
     }
 }

@@ -13,7 +13,9 @@ public class InputController : MonoBehaviour
 
     private void OnEnable()
     {
-        // The actions are never assigned here, so they must be set before this object is enabled.
+        // The player's actions, with stand-up as jump.
+        PlayerControls.PlayerActions player = new PlayerControls().Player;
+        (moveAction, lookAction, jumpAction) = (player.Move, player.Look, player.StandUp);
         moveAction.Enable();
         lookAction.Enable();
         jumpAction.Enable();

@@ -115,9 +115,8 @@ public class LobbySceneManager : MonoBehaviour
     {
         string input = PlayerCountInput.text.Trim();
 
-        // Accepts 1–94 and falls back to 4; the stepper buttons below allow up to 95, so 95
-        // becomes 4.
-        if (int.TryParse(input, out int result) && result > 0 && result < 95)
+        // Accepts 1–95, the same range as the stepper buttons below, and falls back to 4.
+        if (int.TryParse(input, out int result) && result > 0 && result <= 95)
         {
             return result;
         }

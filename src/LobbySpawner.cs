@@ -216,7 +216,7 @@ public class lobbySpawner : MonoBehaviour
     }
     theaterSeatSpot getClosestScreenSeat()
     {
-        foreach (GameObject seatRow in seatRows)
+        foreach (GameObject seatRow in usedSeats)
         {
             theaterSeatSpot[] theaterSeatsInRow = seatRow.GetComponentsInChildren<theaterSeatSpot>();
             foreach (theaterSeatSpot seat in theaterSeatsInRow)

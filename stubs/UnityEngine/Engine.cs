@@ -25,7 +25,6 @@ namespace UnityEngine
         static string pendingScene;
         static readonly LoopContext context = new LoopContext();
 
-        internal static IEnumerable<MonoBehaviour> Live => behaviours.Where(b => b.awoken);
         internal static IEnumerable<GameObject> Objects => objects.ToList();
 
         /// <summary>Registers the code that builds a scene, as a scene file in the build settings would.</summary>
