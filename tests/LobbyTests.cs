@@ -61,7 +61,7 @@ public class LobbyTests : Game
             Assert.Equal(new[] { boxes[i] }, boxes.Where(Active));
         }
         Host.Click("CloseScreenButton");
-        Assert.Empty(boxes.Where(Active));
+        Assert.DoesNotContain(boxes, Active);
     }
 
     [Fact]

@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 
-public static class Program
+public static class TwitchIrcServerProgram
 {
     public static int Main(string[] args)
     {
