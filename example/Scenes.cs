@@ -217,7 +217,7 @@ public static partial class Scenes
             .Set("ChannelName", Label("ChannelName", chat, "Streamer's Chat")).Set("MessageBox", Label("MessageBox", chat))
             .Set("ErrorBox", Label("ErrorBox", chat)).Set("MessageInput", chatInput)
             .Set("ScrollView", UI("ChatScroll", chat).AddComponent<ScrollRect>());
-        chatInput.onEndEdit.AddListener(_ => chatCanvas.OnInputEndEdit());
+        UnityEventTools.AddVoidPersistentListener(chatInput.onEndEdit, chatCanvas.OnInputEndEdit);
 
         var ui = player.AddComponent<PlayerUIManager>().Set("InputManager", input).Set("MessageInputField", chatInput)
             .Set("usernameText", Label("UsernameLabel", player));

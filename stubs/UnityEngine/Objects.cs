@@ -292,7 +292,7 @@ namespace UnityEngine
 
         static bool Serializable(Type t)
         {
-            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
+            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || typeof(Events.UnityEventBase).IsAssignableFrom(t)) return true;
             if (t.IsArray) return Serializable(t.GetElementType());
             if (t.IsGenericType) return t.GetGenericTypeDefinition() == typeof(List<>) && Serializable(t.GetGenericArguments()[0]);
             return t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && !(t.Namespace ?? "").StartsWith("System");
@@ -382,6 +382,7 @@ namespace UnityEngine
                 case null: return null;
                 case Object o: return map.TryGetValue(o, out Object mapped) ? mapped : o;
                 case string _: return value;
+                case Events.UnityEventBase e: return e.CopyFor(o => map.TryGetValue(o, out Object m) ? m : o);
                 case Array a:
                     Array arr = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
                     for (int i = 0; i < a.Length; i++) arr.SetValue(Copy(a.GetValue(i), map), i);
@@ -393,7 +394,7 @@ namespace UnityEngine
             }
             if (value.GetType().IsValueType) return value;
             object copy = Activator.CreateInstance(value.GetType(), true);
-            if (!(value is Events.UnityEventBase)) CopyFields(value, copy, map);
+            CopyFields(value, copy, map);
             return copy;
         }
     }
