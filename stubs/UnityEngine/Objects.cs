@@ -282,11 +282,13 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>A script's public and [SerializeField] fields; all of a built-in component's state.</summary>
         static IEnumerable<FieldInfo> SerializedFields(Type t)
         {
-            for (; t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
+            bool builtIn = typeof(Component).IsAssignableFrom(t) && !typeof(MonoBehaviour).IsAssignableFrom(t);
+            for (; t != null && t != typeof(Component) && t != typeof(Object) && t != typeof(object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(Flags))
-                    if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && Serializable(f.FieldType))
+                    if (!f.IsInitOnly && (builtIn || !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && Serializable(f.FieldType)))
                         yield return f;
         }
 
