@@ -289,5 +289,14 @@ namespace Unity.Services.Vivox
             channels[channelName] = new List<VivoxParticipant> { self }.AsReadOnly();
             ParticipantAddedToChannel?.Invoke(self);
         }
+
+        /// <summary>Host hook: another player joins a channel this client is in, as the voice server reports it.</summary>
+        public VivoxParticipant AddRemoteParticipant(string channelName, string displayName)
+        {
+            var other = new VivoxParticipant(displayName, null, channelName, false);
+            channels[channelName] = new List<VivoxParticipant>(channels[channelName]) { other }.AsReadOnly();
+            ParticipantAddedToChannel?.Invoke(other);
+            return other;
+        }
     }
 }

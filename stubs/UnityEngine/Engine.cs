@@ -54,6 +54,7 @@ namespace UnityEngine
             building = 0;
             context.Clear();
             Time.Reset();
+            clock.Reset();
             PlayerPrefs.DeleteAll();
             Input.Reset();
             Screen.SetResolution(1920, 1080, true);
@@ -88,7 +89,15 @@ namespace UnityEngine
                 pendingDestroy.Remove(d);
                 DestroyNow(d.obj);
             }
+            // With a target frame rate, frames keep pace with the clock; without, they run at once.
+            if (Application.targetFrameRate > 0)
+            {
+                clock.Start();
+                Thread.Sleep(Math.Max(0, (int)(Time.frameCount * 1000L / Application.targetFrameRate - clock.ElapsedMilliseconds)));
+            }
         }
+
+        static readonly System.Diagnostics.Stopwatch clock = new System.Diagnostics.Stopwatch();
 
         public static void RunFrames(int count)
         {
@@ -385,6 +394,7 @@ namespace UnityEngine
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
         public static bool isPlaying => true;
+        public static int targetFrameRate { get; set; } = -1;
         internal static void Log(string message, string stack, LogType type) => logMessageReceived?.Invoke(message, stack, type);
     }
 
