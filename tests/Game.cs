@@ -46,5 +46,5 @@ public abstract class Game : IDisposable
     protected static string Show(string name) => Host.Show(name);
 
     protected bool Logged(string part) => Log.Any(l => l.Contains(part));
-    protected string[] Errors => Log.Where(l => l.StartsWith("Error") || l.StartsWith("Exception")).ToArray();
+    protected string[] Errors => Log.Where(l => l.StartsWith("Error: ") || l.StartsWith("Exception: ")).ToArray();
 }
