@@ -62,40 +62,9 @@ namespace TMPro
         void OnDisable() => DeactivateInputField();
     }
 
-    public class TMP_Dropdown : Selectable
+    /// <summary>Shares the uGUI dropdown's options, value and event; adds what TMP's adds.</summary>
+    public class TMP_Dropdown : Dropdown
     {
-        [Serializable]
-        public class OptionData
-        {
-            public string text;
-            public OptionData() { }
-            public OptionData(string text) { this.text = text; }
-        }
-
-        public class DropdownEvent : UnityEvent<int> { }
-        public DropdownEvent onValueChanged = new DropdownEvent();
-        public List<OptionData> options = new List<OptionData>();
-        [SerializeField] int m_Value;
-
-        /// <summary>Clamped to the options; fires onValueChanged only on a change.</summary>
-        public int value
-        {
-            get => m_Value;
-            set
-            {
-                int v = Mathf.Clamp(value, 0, Math.Max(options.Count - 1, 0));
-                if (v == m_Value) return;
-                m_Value = v;
-                onValueChanged.Invoke(v);
-            }
-        }
-
-        public void ClearOptions()
-        {
-            options.Clear();
-            m_Value = 0;
-        }
-
         public void AddOptions(List<string> options)
         {
             foreach (string option in options) this.options.Add(new OptionData(option));
