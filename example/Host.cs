@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using TMPro;
+using Unity.Netcode;
+using Unity.Services.Vivox;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
@@ -20,7 +22,10 @@ public static class Host
     /// <summary>Pointer down / up handlers of a named button, as an EventTrigger in the scene would hold them.</summary>
     public static void OnPointer(string name, Action down, Action up) => pointerButtons[name] = (down, up);
 
-    public static GameObject Find(string name) => GameObject.Find(name) ?? throw new ArgumentException($"No active object named '{name}'");
+    /// <summary>An active object by name, or else the button or toggle whose label reads that text.</summary>
+    public static GameObject Find(string name) => GameObject.Find(name)
+        ?? UnityEngine.Object.FindObjectsOfType<Selectable>().FirstOrDefault(s => s.GetComponentInChildren<TMP_Text>()?.text == name)?.gameObject
+        ?? throw new ArgumentException($"No active object named '{name}'");
 
     public static void Click(string name)
     {
@@ -114,6 +119,24 @@ public static class Host
         }
     }
 
+    /// <summary>The microphone: the local voice level (0 is silence) in every joined channel.</summary>
+    public static void Mic(float level)
+    {
+        foreach (VivoxParticipant self in VivoxService.Instance.ActiveChannels.Values.SelectMany(c => c).Where(p => p.IsSelf))
+        {
+            self.SetAudioEnergy(level);
+            self.SetSpeech(level > 0);
+        }
+    }
+
+    /// <summary>The host changes: the network stops and a new host starts, as when the old host leaves.</summary>
+    public static void Migrate()
+    {
+        NetworkManager.Singleton.Shutdown();
+        EngineHost.Frame();
+        NetworkManager.Singleton.StartHost();
+    }
+
     /// <summary>What a named object shows: its text, toggle, slider or dropdown state.</summary>
     public static string Show(string name)
     {
@@ -140,7 +163,7 @@ public static class Host
         float f(int i) => float.Parse(w[i], CultureInfo.InvariantCulture);
         switch (w[0])
         {
-            case "click": Click(w[1]); break;
+            case "click": Click(rest(1)); break;
             case "type": Type(w[1], rest(2)); break;
             case "submit": Submit(w[1], rest(2)); break;
             case "slider": SetSlider(w[1], f(2)); break;
@@ -152,8 +175,10 @@ public static class Host
             case "drag": Drag(new Vector2(f(1), f(2)), new Vector2(f(3), f(4))); break;
             case "scroll": Scroll(new Vector2(f(1), f(2)), f(3)); break;
             case "plug": Plug(w[1]); break;
+            case "mic": Mic(f(1)); break;
+            case "migrate": Migrate(); break;
             case "wait": EngineHost.RunSeconds(f(1)); break;
-            case "show": Console.WriteLine($"{w[1]}: {Show(w[1])}"); break;
+            case "show": Console.WriteLine($"{rest(1)}: {Show(rest(1))}"); break;
             default: return false;
         }
         return true;

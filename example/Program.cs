@@ -40,7 +40,7 @@ public static class Program
         StartUp(args);
         // Frames keep pace with the clock (Time.fixedDeltaTime apart), so waits are real seconds.
         Application.targetFrameRate = 50;
-        Console.WriteLine("Ready. Type one action per line (click, type, submit, slider, dropdown, press, hold, hold-button, look, drag, scroll, plug, wait, show).");
+        Console.WriteLine("Ready. Type one action per line (see README).");
         string line;
         while ((line = Console.ReadLine()) != null)
         {

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using Unity.Netcode;
 using UnityEngine;
@@ -56,7 +57,14 @@ public class HostMigrationHelper : MonoBehaviour
         if (player == null || !snapshots.TryGetValue(player.NetworkObjectId, out var snapshot)) return;
 
         snapshots.Remove(player.NetworkObjectId);
-        Debug.Log($"[HostMigrationHelper] Restoring player object {player.NetworkObjectId} to {snapshot.pos}");
-        player.GetComponent<PlayerMovement>().ReloadPositionSnapshotClientRpc(snapshot.pos, snapshot.rot);
+        StartCoroutine(SendSnapshot(player.GetComponent<PlayerMovement>(), snapshot.pos, snapshot.rot));
+    }
+
+    // Sent a frame after the spawn, once the player object has started, as the message reaches the client.
+    private IEnumerator SendSnapshot(PlayerMovement player, Vector3 pos, Quaternion rot)
+    {
+        yield return null;
+        Debug.Log($"[HostMigrationHelper] Restoring player object {player.NetworkObjectId} to {pos}");
+        player.ReloadPositionSnapshotClientRpc(pos, rot);
     }
 }
