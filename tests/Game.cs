@@ -19,7 +19,11 @@ public abstract class Game : IDisposable
         Application.logMessageReceived += OnLog;
     }
 
-    void OnLog(string message, string stack, LogType type) => Log.Add(type == LogType.Log ? message : $"{type}: {message}");
+    // Socket threads log too, so the log is locked.
+    void OnLog(string message, string stack, LogType type)
+    {
+        lock (Log) Log.Add(type == LogType.Log ? message : $"{type}: {message}");
+    }
 
     public virtual void Dispose()
     {
@@ -45,6 +49,6 @@ public abstract class Game : IDisposable
     protected static T Get<T>(string name) => Host.Find(name).GetComponent<T>();
     protected static string Show(string name) => Host.Show(name);
 
-    protected bool Logged(string part) => Log.Any(l => l.Contains(part));
-    protected string[] Errors => Log.Where(l => l.StartsWith("Error: ") || l.StartsWith("Exception: ")).ToArray();
+    protected bool Logged(string part) { lock (Log) return Log.Any(l => l.Contains(part)); }
+    protected string[] Errors { get { lock (Log) return Log.Where(l => l.StartsWith("Error: ") || l.StartsWith("Exception: ")).ToArray(); } }
 }
