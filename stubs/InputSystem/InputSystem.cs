@@ -29,11 +29,6 @@ namespace UnityEngine.InputSystem
             return device;
         }
 
-        public static void RemoveDevice(InputDevice device)
-        {
-            if (devices.Remove(device)) onDeviceChange?.Invoke(device, InputDeviceChange.Removed);
-        }
-
         /// <summary>Host: removes every device and gives the machine back its own keyboard and mouse (no device-change events).</summary>
         public static void Reset()
         {

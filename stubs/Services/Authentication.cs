@@ -25,7 +25,6 @@ namespace Unity.Services.Authentication
         {
             public string Id;
             public string Username;
-            public string Password;
             public string PlayerName = "";
         }
 
@@ -47,19 +46,8 @@ namespace Unity.Services.Authentication
             {
                 throw new AuthenticationException(409, "Username already exists.");
             }
-            var account = new Account { Id = Guid.NewGuid().ToString("N"), Username = username, Password = password };
+            var account = new Account { Id = Guid.NewGuid().ToString("N"), Username = username };
             accounts[username] = account;
-            current = account;
-        }
-
-        public async Task SignInWithUsernamePasswordAsync(string username, string password)
-        {
-            await Task.Yield();
-            CheckCredentials(username, password);
-            if (!accounts.TryGetValue(username, out Account account) || account.Password != password)
-            {
-                throw new AuthenticationException(401, "Invalid username or password.");
-            }
             current = account;
         }
 

@@ -15,17 +15,12 @@ namespace Unity.Services.RemoteConfig
             this.values = values;
         }
 
-        public bool HasKey(string key)
+        bool HasKey(string key)
         {
             return key != null && values.ContainsKey(key);
         }
 
         public string GetJson(string key, string defaultValue = "")
-        {
-            return HasKey(key) ? Text(values[key]) : defaultValue;
-        }
-
-        public string GetString(string key, string defaultValue = "")
         {
             return HasKey(key) ? Text(values[key]) : defaultValue;
         }

@@ -88,7 +88,6 @@ namespace Unity.Services.Vivox
 
         public event Action ParticipantMuteStateChanged;
         public event Action ParticipantSpeechDetected;
-        public event Action ParticipantAudioEnergyChanged;
 
         internal VivoxParticipant(string displayName, string playerId, string channelName, bool isSelf)
         {
@@ -114,7 +113,6 @@ namespace Unity.Services.Vivox
         public void SetAudioEnergy(double energy)
         {
             AudioEnergy = energy;
-            ParticipantAudioEnergyChanged?.Invoke();
         }
     }
 

@@ -16,7 +16,6 @@ namespace UnityEngine.Events
         protected void Add(Delegate d) => listeners.Add(d);
         protected void Remove(Delegate d) => listeners.Remove(d);
         public void RemoveAllListeners() => listeners.Clear();
-        public int ListenerCount => listeners.Count;
         /// <summary>Runs the persistent calls, then gives the runtime listeners to call, as Invoke does.</summary>
         protected T[] Invoking<T>() where T : Delegate
         {
