@@ -166,7 +166,7 @@ public class ChatCanvasManager : MonoBehaviour
             int overflow = MessageBox.text.Length - TextSizeLimit;
 
             //Trim lines until overflow is covered.
-            int lineEnd = MessageBox.text.IndexOf('\n', overflow);
+            int lineEnd = MessageBox.text.IndexOf('\n', overflow - 1);
             MessageBox.text = lineEnd >= 0 ? MessageBox.text.Substring(lineEnd + 1) : MessageBox.text.Substring(overflow);
         }
     }

@@ -17,8 +17,7 @@ public class GSControl : MonoSingleton<GSControl>
 
     public override void Init()
     {
-        // A missing key gives 0 sensitivity.
-        mouseSensitivity = PlayerPrefs.GetFloat(MOUSESENSITIVITY_SETTING);
+        mouseSensitivity = SettingsManager.LoadMouseSens();
         _sliderManager.mainSlider.value = mouseSensitivity;
     }
     // Start is called before the first frame update

@@ -46,7 +46,9 @@ public class RosterManager : NetworkBehaviour
         // Other participants are ignored, so each client only builds its own marker.
         if (participant.IsSelf)
         {
-            gameObject.AddComponent<RosterItem>().SetupRosterItem(participant, ui, talking, notTalking, muted);
+            RosterItem item = GetComponent<RosterItem>();
+            if (item == null) item = gameObject.AddComponent<RosterItem>();
+            item.SetupRosterItem(participant, ui, talking, notTalking, muted);
         }
     }
 }

@@ -48,6 +48,7 @@ public class WebCamCont : MonoBehaviour
         {
             StopWebcam();
             webcamDropdown.gameObject.SetActive(false);
+            webCamDisplay.gameObject.SetActive(false);
             webCamDisplay.texture = null;
         }
     }
@@ -59,6 +60,7 @@ public class WebCamCont : MonoBehaviour
     {
         StopWebcam();
         webcamDropdown.gameObject.SetActive(true);
+        webCamDisplay.gameObject.SetActive(true);
 
         index = _index;
         // Throws when no webcam is present or the index is past the device list.

@@ -133,6 +133,12 @@ public class ChatTests : Game
             Net(() => Show("MessageBox").Contains(word));
         }
         Assert.Equal("<color=#00EE00>viewer</color>: two\n<color=#00EE00>viewer</color>: three\n", Show("MessageBox"));
+
+        // A line that fills the limit exactly stays whole.
+        string full = "this message fills the chat box to the end.";
+        Host.Submit("ChatInput", full);
+        Net(() => Show("MessageBox").Contains(full));
+        Assert.Equal($"<color=#00EE00>viewer</color>: {full}\n", Show("MessageBox"));
     }
 
     [Fact]

@@ -93,6 +93,11 @@ public class SettingsTests : Game
     {
         Start();
         Settings("ControlTab");
+        // A fresh install shows and saves the camera's default.
+        Assert.Equal("50", Show("MouseSensitivitySlider"));
+        Save();
+        Assert.Equal(50, SettingsManager.LoadMouseSens());
+        Host.Click("ControlTab");
         Host.SetSlider("MouseSensitivitySlider", 30);
         Save();
         Assert.Equal(30, SettingsManager.LoadMouseSens());
@@ -203,6 +208,13 @@ public class SettingsTests : Game
         Assert.Equal("Muted", State());
         self.SetMuted(false);
         Assert.Equal("Talking", State());
+
+        // Another channel sets up the same marker again.
+        Host.Click("JoinEchoButton");
+        Frames(3);
+        Assert.Same(item, Assert.Single(GameObject.Find("Player(Clone)").GetComponents<RosterItem>()));
+        Assert.Single(GameObject.Find("Player(Clone)").GetComponentsInChildren<Text>(), t => t.name == "RosterName");
+        Assert.Equal("NotTalking", State());
     }
 
     [Fact]
@@ -216,6 +228,7 @@ public class SettingsTests : Game
         Host.Click("WebcamToggle");
         WebCamTexture first = Feed();
         Assert.Equal(("Integrated Camera", true), (first.deviceName, first.isPlaying));
+        Assert.NotNull(GameObject.Find("WebcamDisplay"));
         Assert.Same(first, cam.GetComponent<Renderer>().material.mainTexture);
 
         Host.SetDropdown("WebcamDropdown", 1);
@@ -227,6 +240,7 @@ public class SettingsTests : Game
         Assert.False(second.isPlaying);
         Assert.Null(cam.webCamDisplay.texture);
         Assert.Null(GameObject.Find("WebcamDropdown"));
+        Assert.Null(GameObject.Find("WebcamDisplay"));
     }
 
     [Fact]
