@@ -10,6 +10,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.InputSystem.XR;
 using UnityEngine.UI;
+using UMA.CharacterSystem;
 
 /// <summary>
 /// The user's side of the engine: each typed line is one action on the running scenes (a click, a
@@ -137,20 +138,33 @@ public static class Host
         NetworkManager.Singleton.StartHost();
     }
 
-    /// <summary>What a named object shows: its text, toggle, slider or dropdown state.</summary>
+    /// <summary>What a named object shows: its text, toggle, slider, dropdown, image, scroll or avatar state.</summary>
     public static string Show(string name)
     {
         GameObject go = Find(name);
         if (go.GetComponent<TMP_InputField>() is TMP_InputField input) return input.text;
         if (go.GetComponent<TMP_Text>() is TMP_Text tmp) return tmp.text;
         if (go.GetComponent<Text>() is Text text) return text.text;
-        if (go.GetComponent<Toggle>() is Toggle toggle) return toggle.isOn ? "on" : "off";
+        if (go.GetComponent<Toggle>() is Toggle toggle)
+            return (toggle.isOn ? "on" : "off") + (toggle.graphic is Image mark && mark.sprite != null ? ", sprite " + mark.sprite.name : "");
         if (go.GetComponent<Slider>() is Slider slider) return slider.value.ToString(CultureInfo.InvariantCulture);
         if (go.GetComponent<TMP_Dropdown>() is TMP_Dropdown dropdown) return dropdown.options[dropdown.value].text;
+        if (go.GetComponent<Dropdown>() is Dropdown list) return list.options[list.value].text;
         if (go.GetComponent<CanvasGroup>() is CanvasGroup group) return "alpha " + group.alpha.ToString(CultureInfo.InvariantCulture);
+        if (go.GetComponent<Image>() is Image image)
+            return (image.sprite != null ? $"sprite {image.sprite.name}, " : "") + "width " + Number(image.rectTransform.sizeDelta.x);
+        if (go.GetComponent<RawImage>() is RawImage raw)
+            return raw.texture is WebCamTexture feed ? $"webcam {feed.deviceName}, {(feed.isPlaying ? "playing" : "stopped")}" : "none";
+        if (go.GetComponent<ScrollRect>() is ScrollRect scroll) return $"scroll x {Number(scroll.normalizedPosition.x)} y {Number(scroll.normalizedPosition.y)}";
+        if (go.GetComponent<DynamicCharacterAvatar>() is DynamicCharacterAvatar avatar)
+            return $"race {avatar.activeRace.name}; wardrobe {string.Join(", ", avatar.CurrentWardrobeSlots.Select(s => $"{s.Key}={s.Value.name}"))}; "
+                + $"colours {string.Join(", ", avatar.CurrentSharedColors.Select(c => $"{c.name}=#{ColorUtility.ToHtmlStringRGB(c.color)}"))}; "
+                + $"dna {string.Join(", ", avatar.GetDNA().Select(d => $"{d.Key}={Number(d.Value.Get())}"))}";
         var t = go.transform;
         return $"position {t.position} rotation {t.eulerAngles}";
     }
+
+    static string Number(float value) => value.ToString("0.##", CultureInfo.InvariantCulture);
 
     static ButtonControl Key(string key) => Keyboard.current[key];
 
@@ -177,6 +191,7 @@ public static class Host
             case "plug": Plug(w[1]); break;
             case "mic": Mic(f(1)); break;
             case "migrate": Migrate(); break;
+            case "restart": Program.Restart(); break;
             case "wait": EngineHost.RunSeconds(f(1)); break;
             case "show": Console.WriteLine($"{rest(1)}: {Show(rest(1))}"); break;
             default: return false;

@@ -13,7 +13,7 @@ using Unity.Services.Vivox;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.InputSystem;
-using UnityEngine.SceneManagement;
+using Unity.Netcode;
 
 /// <summary>
 /// Starts the game as Unity would: signs the player in, hands the services their data, loads
@@ -67,24 +67,23 @@ public static class Program
         // A fresh machine: the engine, the devices and the online services start empty.
         EngineHost.Reset();
         InputSystem.Reset();
-        UnityServices.Reset();
         AuthenticationService.Reset();
         LobbyService.Reset();
-        VivoxService.Reset();
         EconomyService.Reset();
         CloudSaveService.Reset();
         RemoteConfigService.Reset();
-        Addressables.Reset();
         Twitch.Reset();
         SettingsManager.IsGuest = false;
         TwitchChatConnect.accountName = TwitchChatConnect.token = null;
-        Scenes.Register(options.ContainsKey("--regiment"), options.ContainsKey("--close-to-screen"), options.TryGetValue("--irc", out string irc) ? irc : "127.0.0.1:6667");
+        regiment = options.ContainsKey("--regiment");
+        closeToScreen = options.ContainsKey("--close-to-screen");
+        irc = options.TryGetValue("--irc", out string address) ? address : "127.0.0.1:6667";
 
         string data = Path.Combine(AppContext.BaseDirectory, "data");
         EconomyService.Instance.Configuration.LoadCatalogJson(File.ReadAllText(Path.Combine(data, "catalog.json")));
         RemoteConfigService.Instance.SetConfigValue("storeConfig", File.ReadAllText(Path.Combine(data, "storeConfig.json")));
-        VivoxService.Instance.SetDevices(new[] { "Default Microphone", "USB Headset Microphone" }, new[] { "Default Speakers", "USB Headset" });
         WebCamTexture.SetDevices("Integrated Camera", "USB Webcam");
+        StartClient();
 
         if (options.ContainsKey("--guest"))
         {
@@ -105,7 +104,37 @@ public static class Program
             Twitch.API.SetAuthState(TwitchSDK.Interop.AuthStatus.LoggedIn);
         }
 
-        SceneManager.LoadScene(SceneLoader.Scene.CombinedLobbyUIScene.ToString());
+        LoadFirstScene();
+    }
+
+    /// <summary>
+    /// The player quits and starts the game again: every engine object goes and the service clients
+    /// start over, while prefs, devices, the services' data and the signed-in player stay.
+    /// </summary>
+    public static void Restart()
+    {
+        if (NetworkManager.Singleton != null) NetworkManager.Singleton.Shutdown();
+        EngineHost.Quit();
+        StartClient();
+        LoadFirstScene();
+    }
+
+    static bool regiment, closeToScreen;
+    static string irc;
+
+    // The game's side of the service clients, and the voice devices the machine has.
+    static void StartClient()
+    {
+        UnityServices.Reset();
+        VivoxService.Reset();
+        Addressables.Reset();
+        VivoxService.Instance.SetDevices(new[] { "Default Microphone", "USB Headset Microphone" }, new[] { "Default Speakers", "USB Headset" });
+        Scenes.Register(regiment, closeToScreen, irc);
+    }
+
+    static void LoadFirstScene()
+    {
+        SceneLoader.Load(SceneLoader.Scene.CombinedLobbyUIScene);
         EngineHost.RunSeconds(0.5f);
     }
 

@@ -25,6 +25,8 @@ public static partial class Scenes
     {
         regiment = regimentTheater;
         closeToScreen = closeToScreenSpawning;
+        // A restart ends the last run's chat connection, as the process ending would.
+        chatAsset?.Disconnect();
         string[] address = ircAddress.Split(':');
         chatAsset = ScriptableObject.CreateInstance<TwitchChatConnect>();
         chatAsset.Set("serverHost", address[0]).Set("serverPort", int.Parse(address[1]));
@@ -202,6 +204,7 @@ public static partial class Scenes
         var perspective = player.AddComponent<PlayerPerspectiveController>().Set("InputManager", input).Set("avatar", avatar);
         perspective.FirstPersonCam = firstPerson;
         perspective.ThirdPersonCam = thirdPerson;
+        player.AddComponent<FollowCamera>().Set("followCamera", thirdPerson);
 
         var camera = player.AddComponent<PlayerCameraRotation>();
         var movement = player.AddComponent<PlayerMovement>()
@@ -249,5 +252,25 @@ public static partial class Scenes
         GameObject state = UI("RosterState", root);
         state.AddComponent<Toggle>().graphic = state.AddComponent<Image>();
         return EngineHost.AsPrefab(root);
+    }
+}
+
+/// <summary>
+/// The scene's follow camera: the third-person camera stands beside the spawned player, outside its
+/// turning root (PlayerCameraRotation places it on the player), and goes with the player.
+/// </summary>
+public class FollowCamera : MonoBehaviour
+{
+    [SerializeField] private GameObject followCamera;
+
+    void Awake()
+    {
+        followCamera.transform.SetParent(null, true);
+        DontDestroyOnLoad(followCamera);
+    }
+
+    void OnDestroy()
+    {
+        if (followCamera != null) Destroy(followCamera);
     }
 }

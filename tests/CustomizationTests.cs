@@ -4,7 +4,6 @@ using UMA.CharacterSystem;
 using Unity.Services.CloudSave;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -121,8 +120,7 @@ public class CustomizationTests : Game
         Host.Click("SaveCharacterButton");
         Frames(3);
 
-        SceneManager.LoadScene("CombinedLobbyUIScene");
-        Frames(10);
+        Program.Restart();
         OpenLobby("CustomizationTab");
         Assert.True(Logged("[CharacterDataLoad] Saved character loaded."));
         Assert.Equal((0.8f, "MaleTShirt"), (Dna("height"), Worn("Chest")));

@@ -136,9 +136,10 @@ public class GameSceneTests : Game
         Seconds(1);
         Vector3 from = Pos, view = T("ThirdPersonCam").forward;
         Near(Vector3.right, new Vector3(view.x, 0, view.z).normalized);
+        // The camera follows outside the player's turning root: walking goes straight at the set speed.
         Host.Hold("w", 1);
         Near(Vector3.right, P.transform.forward);
-        Assert.InRange(Pos.x - from.x, 4, 5.1f);
+        Assert.Equal(5, Vector3.Distance(new Vector3(from.x, 0, from.z), new Vector3(Pos.x, 0, Pos.z)), 1);
     }
 
     [Fact]

@@ -134,11 +134,16 @@ public class LobbyTests : Game
     [Fact]
     public void TheTheaterListShowsACardPerPublicLobby()
     {
+        // Theaters made in earlier runs: a public one, then a private one.
         Start();
-        var options = new CreateLobbyOptions { Data = new System.Collections.Generic.Dictionary<string, DataObject> { { "Streamer", new DataObject(DataObject.VisibilityOptions.Public, "alice") } } };
-        Task created = Task.WhenAll(LobbyService.Instance.CreateLobbyAsync("Alice's theater", 10, options),
-            LobbyService.Instance.CreateLobbyAsync("Hidden", 10, new CreateLobbyOptions { IsPrivate = true }));
-        Until(() => created.IsCompleted);
+        OpenLobby();
+        CreateTheater("Alice's theater", "alice", "10");
+        Until(() => SceneManager.GetActiveScene().name == "GameScene");
+        Program.Restart();
+        OpenLobby();
+        CreateTheater("Hidden", "bob", "10", isPublic: false);
+        Until(() => SceneManager.GetActiveScene().name == "GameScene");
+        Program.Restart();
         OpenLobby();
         Host.Click("RefreshButton");
         Frames(5);

@@ -15,11 +15,10 @@ public class SettingsTests : Game
         Host.Click(tab);
     }
 
-    // A next start that keeps PlayerPrefs (Start resets them).
+    // The game started again: PlayerPrefs stay.
     static void Restart(string tab)
     {
-        SceneManager.LoadScene("CombinedLobbyUIScene");
-        Frames(2);
+        Program.Restart();
         Settings(tab);
     }
 

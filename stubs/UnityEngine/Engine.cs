@@ -42,8 +42,15 @@ namespace UnityEngine
             return root;
         }
 
-        /// <summary>Destroys everything, clears time, prefs and input, and installs the loop's SynchronizationContext on this thread.</summary>
+        /// <summary>A fresh machine: the game quits and its PlayerPrefs are cleared.</summary>
         public static void Reset()
+        {
+            Quit();
+            PlayerPrefs.DeleteAll();
+        }
+
+        /// <summary>The game quits: destroys everything, clears time and input (PlayerPrefs stay), and installs the loop's SynchronizationContext on this thread.</summary>
+        public static void Quit()
         {
             foreach (GameObject go in objects.ToList()) DestroyNow(go);
             objects.Clear();
@@ -55,7 +62,6 @@ namespace UnityEngine
             context.Clear();
             Time.Reset();
             clock.Reset();
-            PlayerPrefs.DeleteAll();
             Input.Reset();
             Screen.SetResolution(1920, 1080, true);
             Cursor.lockState = CursorLockMode.None;
