@@ -90,11 +90,6 @@ namespace UnityEngine.InputSystem
 
     public class Gamepad : InputDevice
     {
-        public static Gamepad current => InputSystem.Current<Gamepad>();
-
-        public ButtonControl buttonSouth { get; }
-
-        public Gamepad() { buttonSouth = Add(new ButtonControl(this, "buttonSouth")); }
     }
 
     public class InputControl
@@ -102,8 +97,6 @@ namespace UnityEngine.InputSystem
         internal readonly string name;
 
         public InputDevice device { get; }
-        public string path => $"/{device.name}/{name}";
-        public string displayName => DisplayName(name);
 
         internal InputControl(InputDevice device, string name)
         {
@@ -123,7 +116,6 @@ namespace UnityEngine.InputSystem
 
         public bool isPressed => Time.frameCount >= changedFrame ? held : !held;
         public bool wasPressedThisFrame => held && changedFrame == Time.frameCount;
-        public bool wasReleasedThisFrame => !held && changedFrame == Time.frameCount;
         public float ReadValue() => isPressed ? 1f : 0f;
 
         /// <summary>Host: the user presses the button; it is down from the next frame.</summary>
@@ -179,12 +171,10 @@ namespace UnityEngine.InputSystem
         // part is the composite part name ("Up"...), or null for a plain binding.
         readonly List<(string part, string path)> bindings = new List<(string, string)>();
 
-        public string name { get; }
         public bool enabled { get; private set; }
 
         public InputAction(string name = null, InputActionType type = default, string binding = null)
         {
-            this.name = name;
             if (binding != null) AddBinding(binding);
         }
 

@@ -1,7 +1,6 @@
 // Stand-in for the Modern UI Pack widgets: SliderManager and HorizontalSelector, state and events only.
 using System;
 using System.Collections.Generic;
-using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -48,31 +47,22 @@ namespace Michsky.UI.ModernUIPack
 
         public List<Item> itemList = new List<Item>();
         public int index;
-        public TextMeshProUGUI label;
 
         public void CreateNewItem(string title)
         {
             itemList.Add(new Item { itemTitle = title });
-            UpdateLabel();
         }
 
         public void PreviousClick()
         {
             if (itemList.Count == 0) return;
             index = index <= 0 ? itemList.Count - 1 : index - 1;
-            UpdateLabel();
         }
 
         public void ForwardClick()
         {
             if (itemList.Count == 0) return;
             index = index >= itemList.Count - 1 ? 0 : index + 1;
-            UpdateLabel();
-        }
-
-        void UpdateLabel()
-        {
-            if (label != null && index >= 0 && index < itemList.Count) label.text = itemList[index].itemTitle;
         }
     }
 }

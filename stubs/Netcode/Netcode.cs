@@ -47,7 +47,6 @@ namespace Unity.Netcode
 
     public class NetworkClient
     {
-        public ulong ClientId;
         public NetworkObject PlayerObject;
     }
 
@@ -66,7 +65,6 @@ namespace Unity.Netcode
         public NetworkConfig NetworkConfig = new NetworkConfig();
         public NetworkSceneManager SceneManager { get; } = new NetworkSceneManager();
         public event Action<ulong> OnClientConnectedCallback;
-        public event Action<ulong> OnClientDisconnectCallback;
 
         public bool IsServer { get; private set; }
         public bool IsClient { get; private set; }
@@ -95,7 +93,7 @@ namespace Unity.Netcode
             if (IsListening) return false;
             IsServer = IsClient = true;
             nextObjectId = 1;
-            var client = new NetworkClient { ClientId = LocalClientId };
+            var client = new NetworkClient();
             ConnectedClients[LocalClientId] = client;
             if (NetworkConfig.PlayerPrefab != null)
             {
@@ -116,7 +114,6 @@ namespace Unity.Netcode
                 obj.Despawn();
                 Destroy(obj.gameObject);
             }
-            if (IsListening) OnClientDisconnectCallback?.Invoke(LocalClientId);
             ConnectedClients.Clear();
             IsServer = IsClient = false;
         }
@@ -160,13 +157,9 @@ namespace Unity.Netcode
     {
         public NetworkObject NetworkObject => GetComponent<NetworkObject>() ?? GetComponentInParent();
         bool Spawned => NetworkObject != null && NetworkObject.IsSpawned;
-        public bool IsSpawned => Spawned;
         public bool IsOwner => Spawned && NetworkObject.IsOwner;
-        public bool IsServer => Spawned && NetworkObject.Manager.IsServer;
         public bool IsClient => Spawned && NetworkObject.Manager.IsClient;
-        public bool IsHost => IsServer && IsClient;
         public ulong NetworkObjectId => NetworkObject.NetworkObjectId;
-        public ulong OwnerClientId => NetworkObject.OwnerClientId;
 
         NetworkObject GetComponentInParent()
         {

@@ -1,6 +1,5 @@
 // Stand-in for Unity Authentication: username/password accounts kept in memory for this process.
 using System;
-using System.Collections.Generic;
 using System.Threading.Tasks;
 using Unity.Services.Core;
 
@@ -8,7 +7,6 @@ namespace Unity.Services.Authentication
 {
     public class PlayerInfo
     {
-        public string Id { get; set; }
         public string Username { get; set; }
     }
 
@@ -30,24 +28,17 @@ namespace Unity.Services.Authentication
 
         public static AuthenticationService Instance { get; } = new AuthenticationService();
 
-        readonly Dictionary<string, Account> accounts = new Dictionary<string, Account>();
         Account current;
 
         public bool IsSignedIn => current != null;
         public string PlayerId => current != null ? current.Id : null;
         public string PlayerName => current != null ? current.PlayerName : "";
-        public PlayerInfo PlayerInfo => current != null ? new PlayerInfo { Id = current.Id, Username = current.Username } : null;
+        public PlayerInfo PlayerInfo => current != null ? new PlayerInfo { Username = current.Username } : null;
 
         public async Task SignUpWithUsernamePasswordAsync(string username, string password)
         {
             await Task.Yield();
-            CheckCredentials(username, password);
-            if (accounts.ContainsKey(username))
-            {
-                throw new AuthenticationException(409, "Username already exists.");
-            }
             var account = new Account { Id = Guid.NewGuid().ToString("N"), Username = username };
-            accounts[username] = account;
             current = account;
         }
 
@@ -57,10 +48,6 @@ namespace Unity.Services.Authentication
             if (current == null)
             {
                 throw new AuthenticationException(401, "Player is not signed in.");
-            }
-            if (string.IsNullOrEmpty(name))
-            {
-                throw new AuthenticationException(400, "Player name cannot be empty.");
             }
             current.PlayerName = name;
             return name;
@@ -73,16 +60,7 @@ namespace Unity.Services.Authentication
 
         public static void Reset()
         {
-            Instance.accounts.Clear();
             Instance.current = null;
-        }
-
-        static void CheckCredentials(string username, string password)
-        {
-            if (string.IsNullOrEmpty(username) || string.IsNullOrEmpty(password))
-            {
-                throw new AuthenticationException(400, "Username and password are required.");
-            }
         }
     }
 }

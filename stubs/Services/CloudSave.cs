@@ -19,11 +19,6 @@ namespace Unity.Services.CloudSave.Models
             this.json = json;
         }
 
-        public T GetAs<T>()
-        {
-            return JsonConvert.DeserializeObject<T>(json);
-        }
-
         public string GetAsString()
         {
             var token = JToken.Parse(json);
@@ -33,7 +28,6 @@ namespace Unity.Services.CloudSave.Models
 
     public class Item
     {
-        public string Key { get; set; }
         public ItemValue Value { get; set; }
     }
 }
@@ -57,13 +51,6 @@ namespace Unity.Services.CloudSave
             var store = Store();
             foreach (var pair in data)
             {
-                if (string.IsNullOrEmpty(pair.Key))
-                {
-                    throw new CloudSaveException(400, "Keys cannot be empty.");
-                }
-            }
-            foreach (var pair in data)
-            {
                 store[pair.Key] = JsonConvert.SerializeObject(pair.Value);
             }
         }
@@ -78,7 +65,7 @@ namespace Unity.Services.CloudSave
             {
                 if (key != null && store.TryGetValue(key, out string json))
                 {
-                    result[key] = new Item { Key = key, Value = new ItemValue(json) };
+                    result[key] = new Item { Value = new ItemValue(json) };
                 }
             }
             return result;

@@ -34,7 +34,6 @@ namespace Unity.Services.Economy.Model
 
     public class PlayersInventoryItem
     {
-        public string PlayersInventoryItemId { get; set; }
         public string InventoryItemId { get; set; }
     }
 
@@ -74,10 +73,6 @@ namespace Unity.Services.Economy
             foreach (JObject entry in JArray.Parse(json))
             {
                 string id = (string)entry.GetValue("id", StringComparison.OrdinalIgnoreCase);
-                if (string.IsNullOrEmpty(id))
-                {
-                    throw new ArgumentException("Every catalog item needs an id.", nameof(json));
-                }
                 loaded.Add(new InventoryItemDefinition
                 {
                     Id = id,
@@ -119,11 +114,7 @@ namespace Unity.Services.Economy
             var items = new List<PlayersInventoryItem>();
             foreach (string id in inventoryItemIds)
             {
-                if (EconomyService.Instance.Configuration.GetInventoryItem(id) == null)
-                {
-                    throw new ArgumentException("Item '" + id + "' is not in the catalog.", nameof(inventoryItemIds));
-                }
-                items.Add(new PlayersInventoryItem { PlayersInventoryItemId = Guid.NewGuid().ToString("N"), InventoryItemId = id });
+                items.Add(new PlayersInventoryItem { InventoryItemId = id });
             }
             inventories[playerId] = items;
         }

@@ -4,30 +4,23 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
-using Unity.Services.Authentication;
 
 namespace Unity.Services.Vivox
 {
     public enum ChatCapability
     {
-        TextOnly,
-        AudioOnly,
         TextAndAudio
     }
 
     public enum AudioFadeModel
     {
-        None,
         InverseByDistance,
-        LinearByDistance,
-        ExponentialByDistance
     }
 
     public enum TransmissionMode
     {
         None,
         Single,
-        All
     }
 
     public class LoginOptions
@@ -38,48 +31,34 @@ namespace Unity.Services.Vivox
 
     public class Channel3DProperties
     {
-        public int AudibleDistance { get; }
-        public int ConversationalDistance { get; }
-        public float AudioFadeIntensityByDistance { get; }
-        public AudioFadeModel AudioFadeModel { get; }
-
         public Channel3DProperties(int audibleDistance, int conversationalDistance, float audioFadeIntensityByDistanceaudio, AudioFadeModel audioFadeModel)
         {
-            AudibleDistance = audibleDistance;
-            ConversationalDistance = conversationalDistance;
-            AudioFadeIntensityByDistance = audioFadeIntensityByDistanceaudio;
-            AudioFadeModel = audioFadeModel;
         }
     }
 
     public class VivoxInputDevice
     {
         public string DeviceName { get; }
-        public string DeviceID { get; }
 
         internal VivoxInputDevice(string name)
         {
             DeviceName = name;
-            DeviceID = name;
         }
     }
 
     public class VivoxOutputDevice
     {
         public string DeviceName { get; }
-        public string DeviceID { get; }
 
         internal VivoxOutputDevice(string name)
         {
             DeviceName = name;
-            DeviceID = name;
         }
     }
 
     public class VivoxParticipant
     {
         public string DisplayName { get; }
-        public string PlayerId { get; }
         public string ChannelName { get; }
         public bool IsSelf { get; }
         public bool IsMuted { get; private set; }
@@ -89,10 +68,9 @@ namespace Unity.Services.Vivox
         public event Action ParticipantMuteStateChanged;
         public event Action ParticipantSpeechDetected;
 
-        internal VivoxParticipant(string displayName, string playerId, string channelName, bool isSelf)
+        internal VivoxParticipant(string displayName, string channelName, bool isSelf)
         {
             DisplayName = displayName;
-            PlayerId = playerId;
             ChannelName = channelName;
             IsSelf = isSelf;
         }
@@ -122,7 +100,6 @@ namespace Unity.Services.Vivox
 
         bool initialized;
         string displayName;
-        string playerId;
         readonly Dictionary<string, ReadOnlyCollection<VivoxParticipant>> channels = new Dictionary<string, ReadOnlyCollection<VivoxParticipant>>();
         List<VivoxInputDevice> inputDevices = new List<VivoxInputDevice>();
         List<VivoxOutputDevice> outputDevices = new List<VivoxOutputDevice>();
@@ -160,7 +137,6 @@ namespace Unity.Services.Vivox
             }
             if (!IsLoggedIn)
             {
-                playerId = AuthenticationService.Instance.PlayerId;
                 IsLoggedIn = true;
             }
         }
@@ -197,34 +173,18 @@ namespace Unity.Services.Vivox
         public async Task SetChannelTransmissionModeAsync(TransmissionMode mode, string channelName = null)
         {
             await Task.Yield();
-            if (mode == TransmissionMode.Single && string.IsNullOrEmpty(channelName))
-            {
-                throw new ArgumentException("Single transmission mode needs a channel name.", nameof(channelName));
-            }
-            if (!string.IsNullOrEmpty(channelName) && !channels.ContainsKey(channelName))
-            {
-                throw new ArgumentException("Channel '" + channelName + "' is not joined.", nameof(channelName));
-            }
             TransmissionMode = mode;
         }
 
         public async Task SetActiveInputDeviceAsync(VivoxInputDevice device)
         {
             await Task.Yield();
-            if (device == null || !inputDevices.Contains(device))
-            {
-                throw new ArgumentException("Not an available input device.", nameof(device));
-            }
             ActiveInputDevice = device;
         }
 
         public async Task SetActiveOutputDeviceAsync(VivoxOutputDevice device)
         {
             await Task.Yield();
-            if (device == null || !outputDevices.Contains(device))
-            {
-                throw new ArgumentException("Not an available output device.", nameof(device));
-            }
             ActiveOutputDevice = device;
         }
 
@@ -255,7 +215,6 @@ namespace Unity.Services.Vivox
             s.initialized = false;
             s.IsLoggedIn = false;
             s.displayName = null;
-            s.playerId = null;
             s.TransmissionMode = TransmissionMode.None;
             s.channels.Clear();
             s.inputDevices = new List<VivoxInputDevice>();
@@ -275,15 +234,11 @@ namespace Unity.Services.Vivox
             {
                 throw new InvalidOperationException("Vivox is not logged in; call LoginAsync first.");
             }
-            if (string.IsNullOrEmpty(channelName))
-            {
-                throw new ArgumentException("Channel name cannot be empty.", nameof(channelName));
-            }
             if (channels.ContainsKey(channelName))
             {
                 return;
             }
-            var self = new VivoxParticipant(displayName, playerId, channelName, true);
+            var self = new VivoxParticipant(displayName, channelName, true);
             channels[channelName] = new List<VivoxParticipant> { self }.AsReadOnly();
             ParticipantAddedToChannel?.Invoke(self);
         }
@@ -291,7 +246,7 @@ namespace Unity.Services.Vivox
         /// <summary>Host hook: another player joins a channel this client is in, as the voice server reports it.</summary>
         public VivoxParticipant AddRemoteParticipant(string channelName, string displayName)
         {
-            var other = new VivoxParticipant(displayName, null, channelName, false);
+            var other = new VivoxParticipant(displayName, channelName, false);
             channels[channelName] = new List<VivoxParticipant>(channels[channelName]) { other }.AsReadOnly();
             ParticipantAddedToChannel?.Invoke(other);
             return other;

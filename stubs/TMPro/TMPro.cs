@@ -18,26 +18,20 @@ namespace TMPro
 
     public class TMP_InputField : Selectable
     {
-        public class OnChangeEvent : UnityEvent<string> { }
         public class SubmitEvent : UnityEvent<string> { }
 
-        public OnChangeEvent onValueChanged = new OnChangeEvent();
         public SubmitEvent onEndEdit = new SubmitEvent();
-        public SubmitEvent onSubmit = new SubmitEvent();
         [SerializeField] string m_Text = "";
 
         public bool isFocused { get; private set; }
 
-        /// <summary>Setting a different text fires onValueChanged.</summary>
         public string text
         {
             get => m_Text;
             set
             {
                 value ??= "";
-                if (value == m_Text) return;
                 m_Text = value;
-                onValueChanged.Invoke(value);
             }
         }
 
@@ -51,11 +45,10 @@ namespace TMPro
             onEndEdit.Invoke(m_Text);
         }
 
-        // Enter submits the focused field, then ends the edit.
+        // Enter ends the focused field's edit.
         void Update()
         {
             if (!isFocused || Keyboard.current == null || !Keyboard.current.enterKey.wasPressedThisFrame) return;
-            onSubmit.Invoke(m_Text);
             DeactivateInputField();
         }
 

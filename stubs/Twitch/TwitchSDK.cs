@@ -8,8 +8,6 @@ namespace TwitchSDK.Interop
     {
         LoggedOut,
         LoggedIn,
-        WaitingForCode,
-        Loading
     }
 
     public class AuthState
@@ -19,8 +17,6 @@ namespace TwitchSDK.Interop
 
     public class AuthenticationInfo
     {
-        public string UserCode { get; set; }
-        public string Uri { get; set; }
     }
 }
 
@@ -29,46 +25,37 @@ namespace TwitchSDK
     public class GameTask<T>
     {
         public T MaybeResult { get; private set; }
-        public bool IsCompleted { get; private set; }
 
         internal GameTask(T result)
         {
             MaybeResult = result;
-            IsCompleted = true;
         }
     }
 
     public class TwitchAPI
     {
         AuthStatus status = AuthStatus.LoggedOut;
-        AuthenticationInfo info;
 
         public GameTask<AuthState> GetAuthState()
         {
             return new GameTask<AuthState>(new AuthState { Status = status });
         }
 
-        // Null when the host set no authentication info.
+        // Null: no device login happens offline.
         public GameTask<AuthenticationInfo> GetAuthenticationInfo()
         {
-            return info == null ? null : new GameTask<AuthenticationInfo>(info);
+            return null;
         }
 
-        // Host hooks.
+        // Host hook.
         public void SetAuthState(AuthStatus newStatus)
         {
             status = newStatus;
         }
 
-        public void SetAuthenticationInfo(string userCode, string uri)
-        {
-            info = new AuthenticationInfo { UserCode = userCode, Uri = uri };
-        }
-
         internal void Clear()
         {
             status = AuthStatus.LoggedOut;
-            info = null;
         }
     }
 }

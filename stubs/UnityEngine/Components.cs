@@ -15,7 +15,6 @@ namespace UnityEngine
         public Vector3 velocity { get; set; }
         public float mass { get; set; } = 1f;
         public bool isKinematic { get; set; }
-        public bool useGravity { get; set; } = true;
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
@@ -33,7 +32,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool isTrigger { get; set; }
-        public bool enabled { get; set; } = true;
         /// <summary>Axis-aligned box size around the object's position (rotation is not applied).</summary>
         public Vector3 size { get; set; } = Vector3.one;
         public Vector3 center { get; set; }
@@ -47,14 +45,11 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
     }
 
     public struct RaycastHit
     {
         public float distance { get; set; }
-        public Vector3 point { get; set; }
-        public Collider collider { get; set; }
     }
 
     public static class Physics
@@ -63,7 +58,7 @@ namespace UnityEngine
         static readonly HashSet<(Collider, Collider)> triggers = new HashSet<(Collider, Collider)>();
         static readonly HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
 
-        static IEnumerable<Collider> Colliders => EngineHost.Objects.Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<Collider>()).Where(c => c.enabled);
+        static IEnumerable<Collider> Colliders => EngineHost.Objects.Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<Collider>());
 
         internal static void Forget(Component c)
         {
@@ -81,10 +76,10 @@ namespace UnityEngine
             {
                 if (!rb.isKinematic)
                 {
-                    if (rb.useGravity) rb.velocity += gravity * dt;
+                    rb.velocity += gravity * dt;
                     rb.transform.position += rb.velocity * dt;
                 }
-                foreach (Collider own in rb.GetComponents<Collider>().Where(c => c.enabled))
+                foreach (Collider own in rb.GetComponents<Collider>())
                     foreach (Collider other in all.Where(c => c.gameObject != rb.gameObject && Overlap(own, c)))
                     {
                         if (own.isTrigger || other.isTrigger) inside.Add((own, other));
@@ -152,7 +147,7 @@ namespace UnityEngine
                 if (hit && near < best)
                 {
                     best = near;
-                    hitInfo = new RaycastHit { distance = near, point = origin + d * near, collider = c };
+                    hitInfo = new RaycastHit { distance = near };
                 }
             }
             return best != float.MaxValue;
@@ -163,10 +158,8 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public void SetBool(string name, bool value) => bools[name] = value;
-        public bool GetBool(string name) => bools.TryGetValue(name, out bool v) && v;
+        public void SetBool(string name, bool value) { }
     }
 
     public class Camera : Behaviour
@@ -175,22 +168,15 @@ namespace UnityEngine
         public bool orthographic { get; set; }
     }
 
-    public class AudioClip : Object { }
-
     public class AudioSource : Behaviour
     {
-        public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public bool loop { get; set; }
-        public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
+        public void Play() { }
     }
 
     public class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
-        public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
     }
 
@@ -200,13 +186,11 @@ namespace UnityEngine
     public class Material : Object
     {
         public Texture mainTexture { get; set; }
-        public Color color { get; set; } = Color.white;
     }
 
     public class Renderer : Component
     {
         public Material material { get; set; } = new Material();
-        public bool enabled { get; set; } = true;
     }
 
     public class MeshRenderer : Renderer { }

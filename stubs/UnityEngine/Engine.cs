@@ -282,7 +282,6 @@ namespace UnityEngine
         }
 
         internal static void StopCoroutine(Coroutine c) { if (c != null) c.done = true; coroutines.Remove(c); }
-        internal static void StopCoroutines(MonoBehaviour owner) => coroutines.RemoveAll(c => c.owner == owner);
 
         static void StepCoroutines()
         {
@@ -393,7 +392,6 @@ namespace UnityEngine
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
-        public static bool isPlaying => true;
         public static int targetFrameRate { get; set; } = -1;
         internal static void Log(string message, string stack, LogType type) => logMessageReceived?.Invoke(message, stack, type);
     }
@@ -401,7 +399,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Application.Log(message?.ToString() ?? "Null", "", LogType.Log);
-        public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) => Application.Log(message?.ToString() ?? "Null", "", LogType.Warning);
         public static void LogError(object message) => Application.Log(message?.ToString() ?? "Null", "", LogType.Error);
         public static void LogException(Exception exception) => Application.Log($"{exception.GetType().Name}: {exception.Message}", exception.StackTrace ?? "", LogType.Exception);
@@ -417,9 +414,7 @@ namespace UnityEngine
         public static void SetInt(string key, int value) => values[key] = value;
         public static void SetString(string key, string value) => values[key] = value;
         public static bool HasKey(string key) => values.ContainsKey(key);
-        public static void DeleteKey(string key) => values.Remove(key);
         public static void DeleteAll() => values.Clear();
-        public static void Save() { }
     }
 
     public static class Screen
@@ -441,7 +436,6 @@ namespace UnityEngine
     public static class Cursor
     {
         public static CursorLockMode lockState { get; set; }
-        public static bool visible { get; set; } = true;
     }
 
     /// <summary>The legacy mouse input; the host sets the pointer state that the next frame reads.</summary>
@@ -454,7 +448,6 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; set; }
         public static Vector2 mouseScrollDelta => scrollFrame == Time.frameCount ? scroll : Vector2.zero;
 
-        public static bool GetMouseButton(int button) => buttons.TryGetValue(button, out var b) && b.held;
         public static bool GetMouseButtonDown(int button) => buttons.TryGetValue(button, out var b) && b.held && b.changedFrame == Time.frameCount;
         public static bool GetMouseButtonUp(int button) => buttons.TryGetValue(button, out var b) && !b.held && b.changedFrame == Time.frameCount;
 

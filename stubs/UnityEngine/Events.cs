@@ -15,7 +15,6 @@ namespace UnityEngine.Events
         readonly List<UnityAction> persistent = new List<UnityAction>();
         protected void Add(Delegate d) => listeners.Add(d);
         protected void Remove(Delegate d) => listeners.Remove(d);
-        public void RemoveAllListeners() => listeners.Clear();
         /// <summary>Runs the persistent calls, then gives the runtime listeners to call, as Invoke does.</summary>
         protected T[] Invoking<T>() where T : Delegate
         {
@@ -39,7 +38,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
         public void Invoke() { foreach (var call in Invoking<UnityAction>()) call(); }
     }
 
@@ -55,7 +53,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) => Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
         public void Invoke(T0 arg0, T1 arg1) { foreach (var call in Invoking<UnityAction<T0, T1>>()) call(arg0, arg1); }
     }
 

@@ -36,11 +36,9 @@ namespace UnityEngine.UI
         /// <summary>The Image on the same object, which the editor makes the target graphic.</summary>
         public Image image => GetComponent<Image>();
 
-        /// <summary>False if the selectable or a parent CanvasGroup is not interactable.</summary>
+        /// <summary>False if the selectable is not interactable.</summary>
         public bool IsInteractable()
         {
-            for (Transform t = transform; t != null; t = t.parent)
-                if (t.GetComponents<CanvasGroup>().Any(g => g.enabled && !g.interactable)) return false;
             return interactable;
         }
     }
@@ -73,7 +71,7 @@ namespace UnityEngine.UI
             {
                 if (m_IsOn == value) return;
                 // A group that may not be switched off keeps its last toggle on.
-                if (!value && m_Group != null && !m_Group.allowSwitchOff && !m_Group.AnyOtherOn(this)) return;
+                if (!value && m_Group != null && !m_Group.AnyOtherOn(this)) return;
                 m_IsOn = value;
                 if (value && m_Group != null) m_Group.NotifyToggleOn(this);
                 onValueChanged.Invoke(value);
@@ -83,7 +81,6 @@ namespace UnityEngine.UI
         /// <summary>Setting the group registers with it at once, whatever the Awake order.</summary>
         public ToggleGroup group
         {
-            get => m_Group;
             set
             {
                 m_Group?.toggles.Remove(this);
@@ -107,7 +104,6 @@ namespace UnityEngine.UI
 
     public class ToggleGroup : MonoBehaviour
     {
-        public bool allowSwitchOff;
         internal readonly List<Toggle> toggles = new List<Toggle>();
 
         internal void Register(Toggle toggle)
@@ -129,19 +125,16 @@ namespace UnityEngine.UI
         public class SliderEvent : UnityEvent<float> { }
         public SliderEvent onValueChanged = new SliderEvent();
         [SerializeField] float m_MinValue, m_MaxValue = 1f, m_Value;
-        [SerializeField] bool m_WholeNumbers;
 
         public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value); } }
         public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value); } }
-        public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value); } }
 
-        /// <summary>Clamped to minValue..maxValue and rounded when wholeNumbers; fires onValueChanged only on a change.</summary>
+        /// <summary>Clamped to minValue..maxValue; fires onValueChanged only on a change.</summary>
         public float value { get => m_Value; set => Set(value); }
 
         void Set(float input)
         {
             float v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
-            if (m_WholeNumbers) v = (float)Math.Round(v);
             if (v == m_Value) return;
             m_Value = v;
             onValueChanged.Invoke(v);
