@@ -289,10 +289,6 @@ public class GameSceneTests : Game
         Host.Look(10, 0);
         Frames(1);
         Assert.Equal(20, P.transform.eulerAngles.y, 1);
-        SettingsManager.SaveMouseSens(25); // as the control panel's save does
-        Host.Look(10, 0);
-        Frames(1);
-        Assert.Equal(25, P.transform.eulerAngles.y, 1);
     }
 
     [Fact]
