@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Unity.Services.Authentication;
 using Unity.Services.CloudSave;
-using Unity.Services.Core;
 using Unity.Services.Lobbies;
 using Unity.Services.Economy;
 using Unity.Services.RemoteConfig;
@@ -125,7 +124,6 @@ public static class Program
     // The game's side of the service clients, and the voice devices the machine has.
     static void StartClient()
     {
-        UnityServices.Reset();
         VivoxService.Reset();
         Addressables.Reset();
         VivoxService.Instance.SetDevices(new[] { "Default Microphone", "USB Headset Microphone" }, new[] { "Default Speakers", "USB Headset" });

@@ -10,10 +10,6 @@ namespace Unity.Services.Core
         {
             await Task.Yield();
         }
-
-        public static void Reset()
-        {
-        }
     }
 
     public class RequestFailedException : Exception
