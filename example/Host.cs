@@ -138,7 +138,7 @@ public static class Host
         NetworkManager.Singleton.StartHost();
     }
 
-    /// <summary>What a named object shows: its text, toggle, slider, dropdown, image, scroll or avatar state.</summary>
+    /// <summary>What a named object shows: its text, toggle, slider, dropdown, image, scroll or avatar state (with its place).</summary>
     public static string Show(string name)
     {
         GameObject go = Find(name);
@@ -156,12 +156,13 @@ public static class Host
         if (go.GetComponent<RawImage>() is RawImage raw)
             return raw.texture is WebCamTexture feed ? $"webcam {feed.deviceName}, {(feed.isPlaying ? "playing" : "stopped")}" : "none";
         if (go.GetComponent<ScrollRect>() is ScrollRect scroll) return $"scroll x {Number(scroll.normalizedPosition.x)} y {Number(scroll.normalizedPosition.y)}";
+        var t = go.transform;
+        string place = $"position {t.position} rotation {t.eulerAngles}";
         if (go.GetComponent<DynamicCharacterAvatar>() is DynamicCharacterAvatar avatar)
             return $"race {avatar.activeRace.name}; wardrobe {string.Join(", ", avatar.CurrentWardrobeSlots.Select(s => $"{s.Key}={s.Value.name}"))}; "
                 + $"colours {string.Join(", ", avatar.CurrentSharedColors.Select(c => $"{c.name}=#{ColorUtility.ToHtmlStringRGB(c.color)}"))}; "
-                + $"dna {string.Join(", ", avatar.GetDNA().Select(d => $"{d.Key}={Number(d.Value.Get())}"))}";
-        var t = go.transform;
-        return $"position {t.position} rotation {t.eulerAngles}";
+                + $"dna {string.Join(", ", avatar.GetDNA().Select(d => $"{d.Key}={Number(d.Value.Get())}"))}; {place}";
+        return place;
     }
 
     static string Number(float value) => value.ToString("0.##", CultureInfo.InvariantCulture);
