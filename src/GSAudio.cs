@@ -239,6 +239,11 @@ public class GSAudio : MonoSingleton<GSAudio>
             outputDeviceList.Add(outputDevice);
             outputDeviceHorSelector.CreateNewItem(outputDevice.DeviceName);
         }
+        // A choice past the end of a shrunken list starts again at the first device.
+        if (_selectedOutput >= outputDeviceList.Count)
+        {
+            _selectedOutput = outputDeviceHorSelector.index = 0;
+        }
     }
 
     public void OutputLeft()
@@ -286,6 +291,10 @@ public class GSAudio : MonoSingleton<GSAudio>
             inputDeviceList.Add(inputDevice);
             inputDeviceHorSelector.CreateNewItem(inputDevice.DeviceName);
         }
+        if (_selectedInput >= inputDeviceList.Count)
+        {
+            _selectedInput = inputDeviceHorSelector.index = 0;
+        }
     }
 
     public void InputLeft()
@@ -321,13 +330,13 @@ public class GSAudio : MonoSingleton<GSAudio>
     {
         Debug.Log($"Audio Settings Saved");
         // Devices are chosen by the selector's index, not by _selectedOutput or _selectedInput; a
-        // device that vanished since the list was built is skipped.
-        if (VivoxService.Instance.AvailableInputDevices.Contains(inputDeviceList[inputDeviceHorSelector.index]))
+        // device that vanished since the list was built, or a list not filled yet, is skipped.
+        if (inputDeviceHorSelector.index < inputDeviceList.Count && VivoxService.Instance.AvailableInputDevices.Contains(inputDeviceList[inputDeviceHorSelector.index]))
         {
             await VivoxService.Instance.SetActiveInputDeviceAsync(inputDeviceList[inputDeviceHorSelector.index]);
         }
 
-        if (VivoxService.Instance.AvailableOutputDevices.Contains(outputDeviceList[outputDeviceHorSelector.index]))
+        if (outputDeviceHorSelector.index < outputDeviceList.Count && VivoxService.Instance.AvailableOutputDevices.Contains(outputDeviceList[outputDeviceHorSelector.index]))
         {
             await VivoxService.Instance.SetActiveOutputDeviceAsync(outputDeviceList[outputDeviceHorSelector.index]);
         }

@@ -76,8 +76,8 @@ public class WebCamCont : MonoBehaviour
 
     private void StopWebcam()
     {
-        // A texture that exists but is not playing is left in place and not cleared.
-        if (webCamTexture != null && webCamTexture.isPlaying)
+        // Any texture, playing or not, is stopped and cleared.
+        if (webCamTexture != null)
         {
             webCamTexture.Stop();
             webCamTexture = null;

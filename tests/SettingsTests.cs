@@ -174,6 +174,33 @@ public class SettingsTests : Game
     }
 
     [Fact]
+    public void AudioSavesWithNoVoiceDevices()
+    {
+        Start();
+        Settings("AudioTab");
+        VivoxService.Instance.SetDevices(null, null);
+        Host.SetSlider("MainVolumeSlider", -20);
+        Save();
+        Assert.Equal(-20, PlayerPrefs.GetFloat("MainVolume"));
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
+    public void DeviceArrowsStayInAShrunkenList()
+    {
+        Start();
+        Settings("AudioTab");
+        VivoxService.Instance.SetDevices(new[] { "Mic" }, new[] { "A", "B", "C" });
+        Host.Click("OutputRightButton");
+        Host.Click("OutputRightButton");
+        VivoxService.Instance.SetDevices(new[] { "Mic" }, new[] { "A" });
+        Host.Click("OutputLeftButton");
+        Assert.Equal("A", Show("OutputDeviceLabel"));
+        Save();
+        Assert.Equal("A", VivoxService.Instance.ActiveOutputDevice.DeviceName);
+    }
+
+    [Fact]
     public void VoiceLogsInAsThePlayerJoinsChannelsAndLeaves()
     {
         EnterGame();
