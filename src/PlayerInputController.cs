@@ -109,15 +109,15 @@ public class PlayerInputController : NetworkBehaviour
     }
 
     /// <summary>
-    /// Used while a menu, chat or list is open. sitDown stays enabled here, and move, look,
-    /// stand-up and perspective are all switched back on by UnFreeze.
+    /// Used while a menu, chat or list is open. move, look, stand-up, sitDown and perspective are
+    /// all switched back on by UnFreeze.
     /// </summary>
     public void Freeze()
     {
         move.Disable();
         look.Disable();
         standUp.Disable();
-        sitDown.Enable();
+        sitDown.Disable();
         perspectiveSwitch.Disable();
 	}
     public void UnFreeze()

@@ -53,6 +53,11 @@ public class PlayerMovement : NetworkBehaviour
     private bool isReloadedSnapshot = false;
 
     private Vector2 moveDirection;
+    /// <summary>
+    /// A sit-down press seen in Update, handed to the seat triggers of the next physics step, as a
+    /// frame may run no physics step.
+    /// </summary>
+    private bool sitDownQueued, sitDownCarried;
 
     void Start()
     {
@@ -67,11 +72,17 @@ public class PlayerMovement : NetworkBehaviour
     {
 
         if (!IsOwner) return;
+        sitDownQueued |= InputManager.IsSitDownPressed();
         HandleJump();
         HandleMovement();
         // Anything below y = 0 is treated as fallen off the map and teleported to a fixed point
         // with its velocity cleared.
         ControlMapFall();
+    }
+
+    void FixedUpdate()
+    {
+        (sitDownCarried, sitDownQueued) = (sitDownQueued, false);
     }
 
     void HandleJump()
@@ -168,7 +179,7 @@ public class PlayerMovement : NetworkBehaviour
         if (!IsOwner) return;
         // Any trigger the player stands in acts as a seat when sit-down is pressed; the player
         // snaps to its position plus the seating offset and copies its rotation.
-        if (InputManager.IsSitDownPressed())
+        if (sitDownCarried || InputManager.IsSitDownPressed())
         {
             Debug.Log("SeatName" + other.gameObject.name);
             Debug.Log("SeatPosition = " + other.gameObject.transform.position.ToString());

@@ -85,7 +85,7 @@ public class PlayerUIManager : NetworkBehaviour
 
     public override void OnNetworkDespawn()
     {
-        base.OnDestroy();
+        base.OnNetworkDespawn();
         usernameValue.OnValueChanged -= UpdateUsername;
     }
 

@@ -88,6 +88,28 @@ public class GameSceneTests : Game
     }
 
     [Fact]
+    public void TheSitKeyWorksOnAFrameWithoutAPhysicsStep()
+    {
+        Enter();
+        Host.Press("space");
+        Seconds(.5f);
+        Time.captureDeltaTime = .005f; // the next three frames run no physics step
+        Host.Press("e");
+        Frames(3);
+        Assert.True(Moves.IsSeated);
+    }
+
+    [Fact]
+    public void TheSitKeyKeepsTheMenusFreeze()
+    {
+        Enter();
+        Host.Press("escape");
+        Host.Press("e");
+        Host.Press("space");
+        Assert.True(Moves.IsSeated);
+    }
+
+    [Fact]
     public void JumpingNeedsTheGround()
     {
         Enter();

@@ -83,9 +83,16 @@ namespace UnityEngine
                     if (r is IEnumerator routine) StartCoroutine(b, routine);
                 }
             Time.deltaTime = Time.fixedDeltaTime;
-            Time.time += Time.fixedDeltaTime;
-            Broadcast("FixedUpdate");
-            Physics.Simulate(Time.fixedDeltaTime);
+            Time.time += Time.captureDeltaTime > 0 ? Time.captureDeltaTime : Time.fixedDeltaTime;
+            // Fixed steps catch up with the frame's time: one each frame, unless captureDeltaTime
+            // makes frames shorter, when some frames run none.
+            while (Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-4f)
+            {
+                Time.fixedTime += Time.fixedDeltaTime;
+                Broadcast("FixedUpdate");
+                Physics.Simulate(Time.fixedDeltaTime);
+            }
+            if (Time.captureDeltaTime > 0) Time.deltaTime = Time.captureDeltaTime;
             Broadcast("Update");
             StepCoroutines();
             context.Run();
@@ -381,12 +388,15 @@ namespace UnityEngine
     {
         public static float deltaTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedTime { get; internal set; }
+        /// <summary>Frames advance time by this much when above 0, else by fixedDeltaTime.</summary>
+        public static float captureDeltaTime { get; set; }
         public static float time { get; internal set; }
         public static int frameCount { get; internal set; }
 
         internal static void Reset()
         {
-            time = 0;
+            time = fixedTime = captureDeltaTime = 0;
             frameCount = 0;
             deltaTime = fixedDeltaTime;
         }
