@@ -18,10 +18,11 @@ public class Authy_Twitch : MonoBehaviour
         UpdateAuthState();
     }
 
-    private void UpdateAuthState()
+    private async void UpdateAuthState()
     {
         curAuthState = Twitch.API.GetAuthState();
-        // MaybeResult is read right away, so the state must already be available when this runs.
+        // MaybeResult stays null until the state arrives, so it is awaited first.
+        await curAuthState;
         if (curAuthState.MaybeResult.Status == TwitchSDK.Interop.AuthStatus.LoggedIn)
         {
             Debug.Log("Logged in.");

@@ -39,6 +39,7 @@ public class ChatCanvasManager : MonoBehaviour
     //When destroyed, UnSubscribe from methods
     void OnDestroy()
     {
+        submitAction?.Disable();
         if (ChatManager.Instance == null) return;
 
         ChatManager.Instance.OnJoinedChannel -= OnJoinedChannel;

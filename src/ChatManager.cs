@@ -144,6 +144,7 @@ public class ChatManager : MonoBehaviour
 
         System.Collections.Generic.List<string> all_messages = new System.Collections.Generic.List<string>();
         
+        lock (twitchChatConnect.logs)
         foreach (string logs in twitchChatConnect.logs){
             if (logs.Contains("PRIVMSG")){
                     all_messages.Add(FormatMessage(new TwitchChatMessage(logs)));

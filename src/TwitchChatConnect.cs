@@ -138,14 +138,15 @@ public class TwitchChatConnect: ScriptableObject{
             {
                 if (isClearLogs)
                 {
-                    logs.Clear();
-                    logsIndex = 0;
+                    lock (logs) { logs.Clear(); logsIndex = 0; }
                     isClearLogs = false;
                 }
                 lastLine = await readAsync(token);
+                // Null unless cancelled: the server closed the connection or the read failed.
+                if (lastLine == null && !token.IsCancellationRequested) Disconnect();
                 if (!string.IsNullOrEmpty(lastLine))
                 {
-                    logs.Add(lastLine);
+                    lock (logs) logs.Add(lastLine);
                     if (!HandleServerMessage(lastLine) && lastLine.StartsWith("PING"))
                     {
                         await writeSemaphore.WaitAsync();
@@ -165,7 +166,7 @@ public class TwitchChatConnect: ScriptableObject{
             Debug.Log("Successfully connected and authenticated.");
             return true;
         }
-        if (message.Contains("Login authentication failed")){
+        if (message.StartsWith(":tmi.twitch.tv NOTICE * :Login authentication failed")){
             Debug.LogError("Authentication failed: Check your token or account name.");
             Disconnect();
             return true;
@@ -206,21 +207,25 @@ public class TwitchChatConnect: ScriptableObject{
     public bool NewTwitchMessage(out TwitchChatMessage newMessage)
     {
         newMessage = null;
-        if (logs.Count < logsIndex || logs.Count == 0)
+        // The read task adds to the logs on another thread.
+        lock (logs)
         {
+            if (logs.Count < logsIndex || logs.Count == 0)
+            {
+                return false;
+            }
+            for (int i = logsIndex; i < logs.Count; i++)
+            {
+                if (logs[i].Contains("PRIVMSG"))
+                {
+                    logsIndex = i + 1;
+                    newMessage = new TwitchChatMessage(logs[i]);
+                    return true;
+                }
+            }
+            logsIndex = logs.Count;
             return false;
         }
-        for (int i = logsIndex; i < logs.Count; i++)
-        {
-            if (logs[i].Contains("PRIVMSG"))
-            {
-                logsIndex = i + 1;
-                newMessage = new TwitchChatMessage(logs[i]);
-                return true;
-            }
-        }
-        logsIndex = logs.Count;
-        return false;
     }
 
     private SemaphoreSlim readSemaphore = new SemaphoreSlim(1, 1);

@@ -16,7 +16,7 @@ public class ChatTests : Game
     StreamReader otherIn;
     StreamWriter otherOut;
 
-    // The chat asset outlives the scene; its reader spins once the server is gone, so it is closed first.
+    // The chat asset outlives the scene, so its connection is closed first.
     public override void Dispose()
     {
         if (ChatManager.Instance?.Get("twitchChatConnect") is TwitchChatConnect chat && chat.IsConnected)
@@ -165,6 +165,26 @@ public class ChatTests : Game
         Net(() => Logged("Authentication failed: Check your token or account name."));
         Frames(5);
         Assert.False(ChatManager.Instance.IsConnected);
+    }
+
+    [Fact]
+    public void AViewerWritingTheFailedLoginPhraseKeepsTheChat()
+    {
+        Join();
+        Net(() => ChatManager.Instance.IsConnected);
+        Chatter("bob");
+        otherOut.WriteLine("PRIVMSG #streamer :Login authentication failed\r\nPRIVMSG #streamer :still here");
+        Net(() => ChatManager.Instance.GetLoadedMessages().Any(m => m.EndsWith("still here")));
+        Assert.True(ChatManager.Instance.IsConnected);
+    }
+
+    [Fact]
+    public void AClosedServerEndsTheConnection()
+    {
+        Join();
+        Net(() => ChatManager.Instance.IsConnected);
+        server.Stop();
+        Net(() => !ChatManager.Instance.IsConnected);
     }
 
     [Fact]

@@ -1,4 +1,7 @@
-// Stand-in for the Twitch game SDK: the login state is whatever the host set; no device login happens offline.
+// Stand-in for the Twitch game SDK: the login state is whatever the host set, answered on a later frame as the
+// SDK's native call answers; no device login happens offline.
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
 using TwitchSDK;
 using TwitchSDK.Interop;
 
@@ -24,12 +27,17 @@ namespace TwitchSDK
 {
     public class GameTask<T>
     {
-        public T MaybeResult { get; private set; }
+        readonly Task<T> task;
 
-        internal GameTask(T result)
+        // Default until the task has completed.
+        public T MaybeResult => task.IsCompleted ? task.Result : default;
+
+        internal GameTask(Task<T> task)
         {
-            MaybeResult = result;
+            this.task = task;
         }
+
+        public TaskAwaiter<T> GetAwaiter() => task.GetAwaiter();
     }
 
     public class TwitchAPI
@@ -38,7 +46,13 @@ namespace TwitchSDK
 
         public GameTask<AuthState> GetAuthState()
         {
-            return new GameTask<AuthState>(new AuthState { Status = status });
+            return new GameTask<AuthState>(Answer(new AuthState { Status = status }));
+        }
+
+        static async Task<T> Answer<T>(T result)
+        {
+            await Task.Yield();
+            return result;
         }
 
         // Null: no device login happens offline.
