@@ -39,6 +39,7 @@ public class CharacterCustomizationCamera : MonoBehaviour
 
     private bool isDragging = false;
     private Vector2 previousMousePosition;
+    private int zoomCount; // counts started zooms; an earlier one stops when a later one starts
 
     /// <summary>
     /// Clamps once at start so a camera placed outside the limits in the scene snaps inside before
@@ -87,8 +88,7 @@ public class CharacterCustomizationCamera : MonoBehaviour
             // A scroll of +1 with zoomSpeed 2 and size 6 gives target 4; the clamp keeps it in
             // zoomMin..zoomMax, here 2..10.
             float targetZoom = Mathf.Clamp(camera.orthographicSize - (scroll * zoomSpeed), zoomMin, zoomMax);
-            // Each scroll tick starts a new coroutine without stopping earlier ones, so
-            // overlapping zooms both write orthographicSize until the last one finishes.
+            // Each scroll tick starts a new zoom, which stops the one still running.
             StartCoroutine(SmoothZoom(targetZoom)); // Animate zoom over time
         }
     }
@@ -179,8 +179,9 @@ public class CharacterCustomizationCamera : MonoBehaviour
     // Smoothly zooms the camera over time (for both buttons and scroll)
     private IEnumerator SmoothZoom(float targetSize)
     {
-        // Captured once, so the Lerp runs from the size at coroutine start even if another zoom
-        // changes it meanwhile.
+        // Captured once, so the Lerp runs from the size at coroutine start; a later zoom takes over
+        // from the size reached.
+        int zoom = ++zoomCount;
         float initialSize = camera.orthographicSize;
         float elapsedTime = 0f;
         // About 0.3 seconds; a final assignment after the loop guarantees the exact target since
@@ -198,6 +199,7 @@ public class CharacterCustomizationCamera : MonoBehaviour
             // Increase the time passed and wait for the next frame
             elapsedTime += Time.deltaTime;
             yield return null;
+            if (zoom != zoomCount) yield break; // a later zoom took over
         }
 
         // Ensure the final size is set to the target

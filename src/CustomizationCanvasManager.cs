@@ -61,10 +61,12 @@ public class CustomizationCanvasManager : MonoBehaviour
 
     // Internal data
     private Dictionary<string, DnaSetter> DNA;
+    private int itemsLoad; // counts category loads; only the latest one fills the list
+    private readonly Dictionary<string, AsyncOperationHandle<UMAWardrobeRecipe>> wornHandles = new(); // by wardrobe slot
 
     /// <summary>
-    /// Listeners are added here but removed in OnDisable, so disabling and re-enabling the object
-    /// leaves the sliders unsubscribed.
+    /// Listeners are added here and removed in OnDestroy, since Start does not run again when a
+    /// disabled object is enabled.
     /// </summary>
     private void Start()
     {
@@ -72,7 +74,7 @@ public class CustomizationCanvasManager : MonoBehaviour
         SetupUIListeners();
     }
 
-    private void OnDisable()
+    private void OnDestroy()
     {
         RemoveUIListeners();
     }
@@ -229,12 +231,13 @@ public class CustomizationCanvasManager : MonoBehaviour
 
 
     /// <summary>
-    /// async void: exceptions from the inventory call are not observable by callers, and fast
-    /// category clicks can run overlapping loads that write to the same children.
+    /// async void: a failed inventory call is logged here; a load overtaken by a later category
+    /// click stops before writing to the children.
     /// </summary>
     public async void LoadCategoryItems(string categoryId)
     {
         Debug.Log($"[CustomizationCanvasManager] Loading items for category: {categoryId}");
+        int load = ++itemsLoad;
 
         //Hide all children of ItemsContainer
         foreach (Transform child in ItemsContainer)
@@ -260,10 +263,26 @@ public class CustomizationCanvasManager : MonoBehaviour
         itemIndex++;
 
 
-        // Only the first page of the inventory is returned by default; items beyond it are not
-        // listed.
-        var result = await EconomyService.Instance.PlayerInventory.GetInventoryAsync();
-        foreach (var item in result.PlayersInventoryItems)
+        // The inventory comes in pages; every page is read.
+        var items = new List<PlayersInventoryItem>();
+        try
+        {
+            var result = await EconomyService.Instance.PlayerInventory.GetInventoryAsync();
+            items.AddRange(result.PlayersInventoryItems);
+            while (result.HasNext)
+            {
+                result = await result.GetNextAsync();
+                items.AddRange(result.PlayersInventoryItems);
+            }
+        }
+        catch (EconomyException e)
+        {
+            Debug.LogError($"[CustomizationCanvasManager] Inventory load failed: {e.Message}");
+            return;
+        }
+        if (load != itemsLoad) return;
+
+        foreach (var item in items)
         {
             var itemDefinition = EconomyService.Instance.Configuration.GetInventoryItem(item.InventoryItemId);
             if (itemDefinition == null)
@@ -337,17 +356,24 @@ public class CustomizationCanvasManager : MonoBehaviour
 
     private void ClearWardrobeItem(string categoryId)
     {
-        // Clears every wardrobe slot and shared colour, not only the given category, then
-        // reapplies the default look.
+        // Clears every slot, reapplies the default look, then puts back what the category's items
+        // (a recipe is named as its address) did not fill; only colours named after the category go.
+        var addresses = EconomyService.Instance.Configuration.GetInventoryItems()
+            .Select(i => i.CustomDataDeserializable.GetAs<Dictionary<string, string>>())
+            .Where(d => d != null && d.GetValueOrDefault("Category") == categoryId)
+            .Select(d => d.GetValueOrDefault("UMARecipeAddress")).ToList();
+        var kept = this.avatar.CurrentWardrobeSlots.Values.Where(r => !addresses.Contains(r.name)).ToList();
         this.avatar.ClearSlots(this.avatar.CurrentWardrobeSlots);
 
-        var currentColors = this.avatar.CurrentSharedColors;
+        var currentColors = this.avatar.CurrentSharedColors.Where(c => c.name.StartsWith(categoryId));
         foreach (var item in currentColors)
         {
             this.avatar.ClearColor(item.name);
         }
 
         this.avatarLoader.ApplyDefault();
+        kept.ForEach(this.avatar.SetSlot);
+        this.avatar.BuildCharacter();
     }
 
     private void LoadWardrobe(string address)
@@ -359,8 +385,10 @@ public class CustomizationCanvasManager : MonoBehaviour
                 // Apply the wardrobe to the avatar
                 if (handle.Status == AsyncOperationStatus.Succeeded)
                 {
-                    // Built in the completion callback; the handle is never released, so each
-                    // loaded recipe stays held in memory.
+                    // Built in the completion callback; the handle is kept while its recipe fills
+                    // the slot and released when another loaded recipe replaces it.
+                    if (wornHandles.TryGetValue(handle.Result.wardrobeSlot, out var worn)) Addressables.Release(worn);
+                    wornHandles[handle.Result.wardrobeSlot] = handle;
                     avatar.SetSlot(handle.Result);
                     avatar.BuildCharacter();
                 }
@@ -435,9 +463,8 @@ public class CustomizationCanvasManager : MonoBehaviour
 
         DNA["lowerMuscle"].Set(value);
         DNA["upperMuscle"].Set(value);
-        // Muscle also writes lowerWeight, so moving this slider overrides the weight slider's
-        // lower value.
-        DNA["lowerWeight"].Set(value);
+        // Lower weight stays in step with upper weight, as the weight slider sets them.
+        DNA["lowerWeight"].Set(DNA["upperWeight"].Get());
         DNA["forearmWidth"].Set(value);
         DNA["armWidth"].Set(value);
 

@@ -1,7 +1,9 @@
 using System.Linq;
 using TMPro;
 using UMA.CharacterSystem;
+using Unity.Services.Authentication;
 using Unity.Services.CloudSave;
+using Unity.Services.Economy;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -39,8 +41,21 @@ public class CustomizationTests : Game
         Host.SetSlider("WeightSlider", 0.3f);
         Assert.Equal((0.8f, 0.3f, 0.3f), (Dna("height"), Dna("upperWeight"), Dna("lowerWeight")));
         Host.SetSlider("MuscleSlider", 0.9f);
-        Assert.All(new[] { "upperMuscle", "lowerMuscle", "lowerWeight", "forearmWidth", "armWidth" }, n => Assert.Equal(0.9f, Dna(n)));
-        Assert.Equal(0.3f, Dna("upperWeight"));
+        Assert.All(new[] { "upperMuscle", "lowerMuscle", "forearmWidth", "armWidth" }, n => Assert.Equal(0.9f, Dna(n)));
+        Assert.Equal((0.3f, 0.3f), (Dna("upperWeight"), Dna("lowerWeight")));
+    }
+
+    [Fact]
+    public void TheSlidersStillWorkAfterTheScreenIsDisabledAndEnabledAgain()
+    {
+        OpenCustomization();
+        GameObject screen = Avatar.gameObject;
+        screen.SetActive(false);
+        Frames(1);
+        screen.SetActive(true);
+        Host.Click("BodyCategory");
+        Host.SetSlider("HeightSlider", 0.8f);
+        Assert.Equal(0.8f, Dna("height"));
     }
 
     [Fact]
@@ -73,6 +88,16 @@ public class CustomizationTests : Game
     }
 
     [Fact]
+    public void ItemsPastTheInventorysFirstPageAreListed()
+    {
+        Start();
+        EconomyService.Instance.PlayerInventory.SetInventory(AuthenticationService.Instance.PlayerId, Enumerable.Repeat("HAIR_LONG", 20).Append("SHIRT_TEE"));
+        OpenLobby("CustomizationTab");
+        Pick("Categories", "Shirt");
+        Assert.Equal(new[] { "None", "T-Shirt" }, Labels("Items"));
+    }
+
+    [Fact]
     public void AnItemIsWornAndTheNoItemEntryClearsToTheDefaultLook()
     {
         OpenCustomization();
@@ -83,11 +108,12 @@ public class CustomizationTests : Game
         Pick("Items", "T-Shirt");
         Assert.Equal(("MaleHair1", "MaleTShirt"), (Worn("Hair"), Worn("Chest")));
         Host.Click("Swatch3");
+        Host.SetDropdown("ColorTargetDropdown", 4);
+        Host.Click("Swatch5");
 
         Pick("Items", "None");
-        Assert.Equal(("DefaultShirt", "DefaultPants"), (Worn("Chest"), Worn("Legs")));
-        Assert.Null(Worn("Hair"));
-        Assert.Empty(Avatar.CurrentSharedColors);
+        Assert.Equal(("DefaultShirt", "DefaultPants", "MaleHair1"), (Worn("Chest"), Worn("Legs"), Worn("Hair")));
+        Assert.Equal("Skin", Avatar.CurrentSharedColors.Single().name);
     }
 
     [Fact]

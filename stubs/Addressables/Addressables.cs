@@ -61,6 +61,11 @@ namespace UnityEngine.AddressableAssets
                 handle.Complete(default, AsyncOperationStatus.Failed);
         }
 
+        // Assets stay registered here, so releasing a handle unloads nothing.
+        public static void Release<TObject>(AsyncOperationHandle<TObject> handle)
+        {
+        }
+
         // Host hook: the asset a load of this address returns.
         public static void RegisterAsset(string address, Object asset) => assets[address] = asset;
 

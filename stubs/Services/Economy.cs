@@ -1,4 +1,4 @@
-// Stand-in for Unity Economy: the item catalog and player inventories kept in memory; the host loads both.
+// Stand-in for Unity Economy: the item catalog and player inventories kept in memory, the inventory read in pages of 20 by default; the host loads both.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -39,7 +39,16 @@ namespace Unity.Services.Economy.Model
 
     public class GetInventoryResult
     {
+        internal Func<int, Task<GetInventoryResult>> next;
+
         public List<PlayersInventoryItem> PlayersInventoryItems { get; set; }
+        public bool HasNext;
+
+        // The next page only, or null when there is none.
+        public async Task<GetInventoryResult> GetNextAsync(int itemsPerFetch = 20)
+        {
+            return HasNext ? await next(itemsPerFetch) : null;
+        }
     }
 }
 
@@ -94,7 +103,12 @@ namespace Unity.Services.Economy
     {
         readonly Dictionary<string, List<PlayersInventoryItem>> inventories = new Dictionary<string, List<PlayersInventoryItem>>();
 
-        public async Task<GetInventoryResult> GetInventoryAsync()
+        public Task<GetInventoryResult> GetInventoryAsync()
+        {
+            return GetPageAsync(0, 20);
+        }
+
+        async Task<GetInventoryResult> GetPageAsync(int start, int count)
         {
             await Task.Yield();
             if (!AuthenticationService.Instance.IsSignedIn)
@@ -102,9 +116,12 @@ namespace Unity.Services.Economy
                 throw new EconomyException(401, "Cannot read the inventory: the player is not signed in.");
             }
             inventories.TryGetValue(AuthenticationService.Instance.PlayerId, out List<PlayersInventoryItem> items);
+            items = items ?? new List<PlayersInventoryItem>();
             return new GetInventoryResult
             {
-                PlayersInventoryItems = items != null ? new List<PlayersInventoryItem>(items) : new List<PlayersInventoryItem>()
+                PlayersInventoryItems = items.Skip(start).Take(count).ToList(),
+                HasNext = start + count < items.Count,
+                next = n => GetPageAsync(start + count, n)
             };
         }
 
