@@ -90,15 +90,12 @@ public class lobbySpawner : MonoBehaviour
     void Start()
     {
         RegimentTheaterTest();
-        //singleton already exists!
+        //singleton already exists! Its seats went with the previous scene, so this one replaces it.
         if (Instance != null && Instance != this)
         {
-            Destroy(this);
+            Destroy(Instance.gameObject);
         }
-        else
-        {
-            Instance = this;
-        }
+        Instance = this;
         DontDestroyOnLoad(Instance);
         Debug.Log("[LobbySpawner] Instance created:-" + Instance);
 

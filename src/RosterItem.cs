@@ -1,4 +1,5 @@
 using UnityEngine;
+using Unity.Collections;
 using Unity.Netcode;
 using Unity.Services.Vivox;
 using UnityEngine.UI;
@@ -9,7 +10,7 @@ using UnityEngine.UI;
 /// </summary>
 public class RosterItem : NetworkBehaviour
 {
-    private readonly NetworkVariable<string> name = new NetworkVariable<string>(string.Empty, NetworkVariableReadPermission.Everyone, NetworkVariableWritePermission.Server);
+    private readonly NetworkVariable<FixedString128Bytes> name = new NetworkVariable<FixedString128Bytes>(string.Empty, NetworkVariableReadPermission.Everyone, NetworkVariableWritePermission.Owner);
     private NetworkVariable<bool> isTalking = new NetworkVariable<bool>(false, NetworkVariableReadPermission.Everyone, NetworkVariableWritePermission.Server);
     private NetworkVariable<bool> isMuted = new NetworkVariable<bool>(false, NetworkVariableReadPermission.Everyone, NetworkVariableWritePermission.Server);
     public VivoxParticipant Participant;
@@ -39,6 +40,8 @@ public class RosterItem : NetworkBehaviour
 
     public void SetupRosterItem(VivoxParticipant participant, GameObject ui, Sprite speakingSprite, Sprite notSpeakingSprite, Sprite mutedSprite)
     {
+        // A repeated setup drops the previous participant's events before taking the new one.
+        UnbindParticipant();
         Participant = participant;
         // Calling setup again replaces the previous marker instead of stacking a second one.
         if (uiInstance != null)
@@ -71,11 +74,26 @@ public class RosterItem : NetworkBehaviour
         UpdateChatStateImage();
     }
 
-    private void OnNameChanged(string oldValue, string newValue)
+    public override void OnDestroy()
+    {
+        UnbindParticipant();
+        base.OnDestroy();
+    }
+
+    private void UnbindParticipant()
+    {
+        if (Participant != null)
+        {
+            Participant.ParticipantMuteStateChanged -= UpdateChatStateImage;
+            Participant.ParticipantSpeechDetected -= UpdateChatStateImage;
+        }
+    }
+
+    private void OnNameChanged(FixedString128Bytes oldValue, FixedString128Bytes newValue)
     {
         if (userName != null)
         {
-            userName.text = newValue;
+            userName.text = newValue.ToString();
         }
     }
 

@@ -28,6 +28,12 @@ public class RosterManager : NetworkBehaviour
         BindSessionEvents(true);
     }
 
+    public override void OnDestroy()
+    {
+        BindSessionEvents(false);
+        base.OnDestroy();
+    }
+
     private void BindSessionEvents(bool doBind)
     {
         if (doBind)
@@ -43,8 +49,9 @@ public class RosterManager : NetworkBehaviour
     private void OnParticipantAddedToChannel(VivoxParticipant participant)
     {
         Debug.Log("Participant added: " + participant.DisplayName);
-        // Other participants are ignored, so each client only builds its own marker.
-        if (participant.IsSelf)
+        // Other participants and other clients' player objects are ignored, so each client only
+        // builds its own marker.
+        if (participant.IsSelf && IsOwner)
         {
             RosterItem item = GetComponent<RosterItem>();
             if (item == null) item = gameObject.AddComponent<RosterItem>();

@@ -21,6 +21,14 @@ public class LobbyTests : Game
         Host.Click("CreateTheaterButton");
     }
 
+    static void EnterGame(params string[] args)
+    {
+        Start(args);
+        OpenLobby();
+        CreateTheater("Movie night", "streamer", "4");
+        Until(() => SceneManager.GetActiveScene().name == "GameScene");
+    }
+
     static Lobby[] PublicLobbies()
     {
         Task<QueryResponse> query = LobbyService.Instance.QueryLobbiesAsync();
@@ -176,5 +184,42 @@ public class LobbyTests : Game
         Assert.Equal("94", Show("PlayerCountInput"));
         Host.Type("PlayerCountInput", "many");
         Assert.Equal("1", Show("PlayerCountInput"));
+    }
+
+    [Fact]
+    public void CloseToScreenSeatsInTheRegimentTheater()
+    {
+        EnterGame("--regiment", "--close-to-screen");
+        Seconds(2);
+        // The first seat of the regiment theater's front row.
+        Assert.StartsWith("position (-4.50, 148.90, 30.75)", Show("Player(Clone)"));
+    }
+
+    [Fact]
+    public void AReloadedGameSceneSeatsTheNextPlayer()
+    {
+        EnterGame();
+        // The scene loads again while the first spawner is kept, then a new player spawns.
+        SceneLoader.LoadNetwork(SceneLoader.Scene.GameScene);
+        Frames(3);
+        Host.Migrate();
+        Seconds(2);
+        Assert.False(Logged("Didn't find a lobbySpawner instance"));
+    }
+
+    [Fact]
+    public void VoiceMarksOnlyTheOwnedLivePlayer()
+    {
+        EnterGame();
+        // The first player object despawns for a new one; another client's player object spawns.
+        Host.Migrate();
+        GameObject other = Object.Instantiate(NetworkManager.Singleton.NetworkConfig.PlayerPrefab);
+        other.GetComponent<NetworkObject>().SpawnWithOwnership(1);
+        Seconds(1);
+        Host.Click("JoinTheaterVoiceButton");
+        Frames(3);
+        // The despawned player object no longer listens: one line for each of the two live ones.
+        Assert.Equal(2, Log.Count(l => l.StartsWith("Participant added")));
+        Assert.Null(other.GetComponent<RosterItem>());
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for Unity Netcode for GameObjects on a single host: StartHost spawns the player prefab
 // as the host's own player object, Shutdown despawns, NetworkVariables raise their change event,
 // ClientRpc methods run in place, and the network scene load keeps spawned objects.
+// SpawnWithOwnership spawns an object another client owns.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -139,6 +140,8 @@ namespace Unity.Netcode
             DontDestroyOnLoad(gameObject);
             foreach (NetworkBehaviour b in GetComponentsInChildren<NetworkBehaviour>(true)) b.OnNetworkSpawn();
         }
+
+        public void SpawnWithOwnership(ulong clientId, bool destroyWithScene = false) => Spawn(NetworkManager.Singleton, clientId);
 
         public void Despawn(bool destroy = true)
         {
