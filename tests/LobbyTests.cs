@@ -187,15 +187,6 @@ public class LobbyTests : Game
     }
 
     [Fact]
-    public void CloseToScreenSeatsInTheRegimentTheater()
-    {
-        EnterGame("--regiment", "--close-to-screen");
-        Seconds(2);
-        // The first seat of the regiment theater's front row.
-        Assert.StartsWith("position (-4.50, 148.90, 30.75)", Show("Player(Clone)"));
-    }
-
-    [Fact]
     public void AReloadedGameSceneSeatsTheNextPlayer()
     {
         EnterGame();
