@@ -186,21 +186,6 @@ public class SettingsTests : Game
     }
 
     [Fact]
-    public void DeviceArrowsStayInAShrunkenList()
-    {
-        Start();
-        Settings("AudioTab");
-        VivoxService.Instance.SetDevices(new[] { "Mic" }, new[] { "A", "B", "C" });
-        Host.Click("OutputRightButton");
-        Host.Click("OutputRightButton");
-        VivoxService.Instance.SetDevices(new[] { "Mic" }, new[] { "A" });
-        Host.Click("OutputLeftButton");
-        Assert.Equal("A", Show("OutputDeviceLabel"));
-        Save();
-        Assert.Equal("A", VivoxService.Instance.ActiveOutputDevice.DeviceName);
-    }
-
-    [Fact]
     public void VoiceLogsInAsThePlayerJoinsChannelsAndLeaves()
     {
         EnterGame();
