@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -40,6 +41,18 @@ public abstract class Game : IDisposable
         Frames(3);
         Host.Click(tab);
         Frames(3);
+    }
+
+    /// <summary>Creates a theater as the user does and waits until the player is seated.</summary>
+    protected static void EnterGame()
+    {
+        Start();
+        OpenLobby();
+        Host.Type("TheaterNameInput", "Movie night");
+        Host.Type("StreamerInput", "streamer");
+        Host.Click("CreateTheaterButton");
+        Until(() => SceneManager.GetActiveScene().name == "GameScene");
+        Seconds(1.5f);
     }
 
     protected static void Frames(int n) => EngineHost.RunFrames(n);

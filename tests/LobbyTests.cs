@@ -21,14 +21,6 @@ public class LobbyTests : Game
         Host.Click("CreateTheaterButton");
     }
 
-    static void EnterGame(params string[] args)
-    {
-        Start(args);
-        OpenLobby();
-        CreateTheater("Movie night", "streamer", "4");
-        Until(() => SceneManager.GetActiveScene().name == "GameScene");
-    }
-
     static Lobby[] PublicLobbies()
     {
         Task<QueryResponse> query = LobbyService.Instance.QueryLobbiesAsync();

@@ -34,17 +34,6 @@ public class SettingsTests : Game
         return level;
     }
 
-    static void EnterGame()
-    {
-        Start();
-        OpenLobby();
-        Host.Type("TheaterNameInput", "Movie night");
-        Host.Type("StreamerInput", "streamer");
-        Host.Click("CreateTheaterButton");
-        Until(() => SceneManager.GetActiveScene().name == "GameScene");
-        Seconds(1);
-    }
-
     [Fact]
     public void NavigationShowsOnePanelAtATimeAndSavesEveryPanel()
     {
