@@ -82,8 +82,9 @@ namespace UnityEngine
                     object r = Send(b, "Start");
                     if (r is IEnumerator routine) StartCoroutine(b, routine);
                 }
+            float frameTime = Time.captureDeltaTime > 0 ? Time.captureDeltaTime : Time.fixedDeltaTime;
             Time.deltaTime = Time.fixedDeltaTime;
-            Time.time += Time.captureDeltaTime > 0 ? Time.captureDeltaTime : Time.fixedDeltaTime;
+            Time.time += frameTime;
             // Fixed steps catch up with the frame's time: one each frame, unless captureDeltaTime
             // makes frames shorter, when some frames run none.
             while (Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-4f)
@@ -92,7 +93,7 @@ namespace UnityEngine
                 Broadcast("FixedUpdate");
                 Physics.Simulate(Time.fixedDeltaTime);
             }
-            if (Time.captureDeltaTime > 0) Time.deltaTime = Time.captureDeltaTime;
+            Time.deltaTime = frameTime;
             Broadcast("Update");
             StepCoroutines();
             context.Run();
