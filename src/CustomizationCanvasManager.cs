@@ -99,8 +99,8 @@ public class CustomizationCanvasManager : MonoBehaviour
         avatar.UpdateColors();
 
         // subscribe to events
-        avatar.CharacterUpdated.AddListener(new UnityAction<UMAData>(OnCharacterUpdated));
-        avatar.CharacterCreated.AddListener(new UnityAction<UMAData>(OnCharacterCreated));
+        avatar.CharacterUpdated.AddListener(OnCharacterUpdated);
+        avatar.CharacterCreated.AddListener(OnCharacterCreated);
 
         // DNA stays null until here; slider and rebuild handlers return early before then.
         DNA = avatar.GetDNA();
@@ -119,8 +119,8 @@ public class CustomizationCanvasManager : MonoBehaviour
     private void RemoveUIListeners()
     {
         // unsubscribe from events
-        avatar.CharacterUpdated.RemoveListener(new UnityAction<UMAData>(OnCharacterUpdated));
-        avatar.CharacterCreated.RemoveListener(new UnityAction<UMAData>(OnCharacterCreated));
+        avatar.CharacterUpdated.RemoveListener(OnCharacterUpdated);
+        avatar.CharacterCreated.RemoveListener(OnCharacterCreated);
 
         heightSlider.onValueChanged.RemoveListener(OnHeightChanged);
         weightSlider.onValueChanged.RemoveListener(OnWeightChanged);
@@ -362,18 +362,18 @@ public class CustomizationCanvasManager : MonoBehaviour
             .Select(i => i.CustomDataDeserializable.GetAs<Dictionary<string, string>>())
             .Where(d => d != null && d.GetValueOrDefault("Category") == categoryId)
             .Select(d => d.GetValueOrDefault("UMARecipeAddress")).ToList();
-        var kept = this.avatar.CurrentWardrobeSlots.Values.Where(r => !addresses.Contains(r.name)).ToList();
-        this.avatar.ClearSlots(this.avatar.CurrentWardrobeSlots);
+        var kept = avatar.CurrentWardrobeSlots.Values.Where(r => !addresses.Contains(r.name)).ToList();
+        avatar.ClearSlots(avatar.CurrentWardrobeSlots);
 
-        var currentColors = this.avatar.CurrentSharedColors.Where(c => c.name.StartsWith(categoryId));
+        var currentColors = avatar.CurrentSharedColors.Where(c => c.name.StartsWith(categoryId));
         foreach (var item in currentColors)
         {
-            this.avatar.ClearColor(item.name);
+            avatar.ClearColor(item.name);
         }
 
-        this.avatarLoader.ApplyDefault();
-        kept.ForEach(this.avatar.SetSlot);
-        this.avatar.BuildCharacter();
+        avatarLoader.ApplyDefault();
+        kept.ForEach(avatar.SetSlot);
+        avatar.BuildCharacter();
     }
 
     private void LoadWardrobe(string address)
@@ -421,8 +421,8 @@ public class CustomizationCanvasManager : MonoBehaviour
     {
         // Race names must match the UMA race assets; the character is saved right after the
         // rebuild.
-        this.avatar.ChangeRace(isMale ? $"HumanMale" : $"HumanFemale", default(DynamicCharacterAvatar.ChangeRaceOptions), false);
-        this.avatar.BuildCharacter();
+        avatar.ChangeRace(isMale ? "HumanMale" : "HumanFemale", default(DynamicCharacterAvatar.ChangeRaceOptions), false);
+        avatar.BuildCharacter();
         CharacterDataSave.instance.SaveCharacter();
 
         print("STIGMA: " + Store.instance.categoryButtonPrefab.text.text);

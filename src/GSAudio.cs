@@ -69,7 +69,7 @@ public class GSAudio : MonoSingleton<GSAudio>
         // value stays untouched for later.
         if (mainActive)
         {
-            SetMainVolume(this.mainValue);
+            SetMainVolume(mainValue);
         }
         else
         {

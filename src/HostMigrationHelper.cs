@@ -37,10 +37,10 @@ public class HostMigrationHelper : MonoBehaviour
         }
     }
 
-    public void SavePlayerObject(ulong editorId, Vector3 pos, Quaternion rot)
+    public void SavePlayerObject(ulong networkObjectId, Vector3 pos, Quaternion rot)
     {
-        snapshots[editorId] = (pos, rot);
-        Debug.Log($"[HostMigrationHelper] Saved player object {editorId} at {pos}");
+        snapshots[networkObjectId] = (pos, rot);
+        Debug.Log($"[HostMigrationHelper] Saved player object {networkObjectId} at {pos}");
     }
 
     public void ClearSnapshots()

@@ -120,9 +120,9 @@ public class PlayerMovement : NetworkBehaviour
     {
         if (!IsOwner) return;
 
-        if (this.transform.position.y < 0f)
+        if (transform.position.y < 0f)
         {
-            this.gameObject.transform.position = new UnityEngine.Vector3(4.6854944f, 149.727f, -16.98f);
+            transform.position = new Vector3(4.6854944f, 149.727f, -16.98f);
             rb.velocity = Vector3.zero;
         }
     }
@@ -213,8 +213,8 @@ public class PlayerMovement : NetworkBehaviour
     [ClientRpc]
     public void ReloadPositionSnapshotClientRpc(Vector3 _position, Quaternion _rotation)
     {
-		this.transform.position = _position;
-		this.transform.rotation = _rotation;
+		transform.position = _position;
+		transform.rotation = _rotation;
 
 		isReloadedSnapshot = true;
 
@@ -234,9 +234,9 @@ public class PlayerMovement : NetworkBehaviour
         // Saves position and rotation keyed by network object id so they can be sent back after
         // the host changes.
         HostMigrationHelper.Instance.SavePlayerObject(
-            editorId: NetworkObjectId, 
-            pos: new Vector3(this.transform.position.x, this.transform.position.y, this.transform.position.z),
-            rot: new Quaternion(this.transform.rotation.x, this.transform.rotation.y, this.transform.rotation.z, this.transform.rotation.w)
+            networkObjectId: NetworkObjectId, 
+            pos: transform.position,
+            rot: transform.rotation
         );
 
         base.OnNetworkDespawn();
