@@ -14,7 +14,6 @@ public class theaterSeatSpot : MonoBehaviour
 
     public void spawnPlayerSittingInSeat()
     {
-        Transform newSeat = chairTransform;
         seatBeingSatOn = true;
     }
 
