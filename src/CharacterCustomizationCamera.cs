@@ -105,13 +105,13 @@ public class CharacterCustomizationCamera : MonoBehaviour
             // edge stays at or below the top marker.
             float minY = bottomLimitObject.position.y + camera.orthographicSize;
 
-            float minY2 = maxY - camera.orthographicSize;
+            float upperY = maxY - camera.orthographicSize;
 
             // Clamp the camera's Y position between these two values
             Vector3 clampedPosition = camera.transform.position;
-            // If the limits are closer than twice orthographicSize, minY exceeds minY2 and
+            // If the limits are closer than twice orthographicSize, minY exceeds upperY and
             // Mathf.Clamp returns the upper bound value regardless of input.
-            clampedPosition.y = Mathf.Clamp(clampedPosition.y, minY, minY2);
+            clampedPosition.y = Mathf.Clamp(clampedPosition.y, minY, upperY);
             camera.transform.position = clampedPosition;
         }
     }

@@ -136,8 +136,8 @@ public class ChatCanvasManager : MonoBehaviour
 
     //Request old messages and display them.
     private void RequestLoadedMessages(){
-        foreach (string logs in ChatManager.Instance.GetLoadedMessages()){
-            OnMessageReceived(logs);
+        foreach (string message in ChatManager.Instance.GetLoadedMessages()){
+            OnMessageReceived(message);
         }
 
     }

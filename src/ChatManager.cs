@@ -30,9 +30,9 @@ public class ChatManager : MonoBehaviour
         if (!IsConnected) return;
 
         //look for new messages from twitch chat, if one is found then format the message and throw the chatmessage event
-        if (twitchChatConnect.NewTwitchMessage(out TwitchChatMessage currentLogs)){
+        if (twitchChatConnect.NewTwitchMessage(out TwitchChatMessage newMessage)){
 
-            string formatted_message = FormatMessage(currentLogs);
+            string formatted_message = FormatMessage(newMessage);
 
             if (!string.IsNullOrEmpty(formatted_message)){
                 OnMessageReceived?.Invoke(formatted_message);
@@ -145,9 +145,9 @@ public class ChatManager : MonoBehaviour
         System.Collections.Generic.List<string> all_messages = new System.Collections.Generic.List<string>();
         
         lock (twitchChatConnect.logs)
-        foreach (string logs in twitchChatConnect.logs){
-            if (logs.Contains("PRIVMSG")){
-                    all_messages.Add(FormatMessage(new TwitchChatMessage(logs)));
+        foreach (string log in twitchChatConnect.logs){
+            if (log.Contains("PRIVMSG")){
+                    all_messages.Add(FormatMessage(new TwitchChatMessage(log)));
             }
         }
         return all_messages; 

@@ -20,7 +20,7 @@ public class GuideManager : MonoBehaviour
         PlayerControls playerControls = new PlayerControls();
         string moveKey = playerControls.Player.Move.GetBindingDisplayString();
         string lookKey = playerControls.Player.Look.GetBindingDisplayString();
-        string testKey = playerControls.Player.TapToSpeak.GetBindingDisplayString(InputBinding.DisplayStringOptions.DontOmitDevice);
+        string speakKey = playerControls.Player.TapToSpeak.GetBindingDisplayString(InputBinding.DisplayStringOptions.DontOmitDevice);
         string jumpKey = playerControls.Player.StandUp.GetBindingDisplayString(InputBinding.DisplayStringOptions.DontOmitDevice);
         string switchCameraKey = playerControls.Player.PerspectiveSwitch.GetBindingDisplayString(InputBinding.DisplayStringOptions.DontOmitDevice);
         string menuKey = playerControls.Player.OpenMenu.GetBindingDisplayString(InputBinding.DisplayStringOptions.DontOmitDevice);
@@ -29,7 +29,7 @@ public class GuideManager : MonoBehaviour
         guideText.text = 
             $"<color=#3669ED>WASD</color>: Movement\n" +
             $"<color=#3669ED>Mouse</color>: Look\n" +
-            $"<color=#3669ED>{testKey}</color>: Speak\n" +
+            $"<color=#3669ED>{speakKey}</color>: Speak\n" +
             $"<color=#3669ED>{jumpKey}</color>: Jump\n" +
             $"<color=#3669ED>{switchCameraKey}</color>: Switch Perspective\n" +
             $"<color=#3669ED>{menuKey}</color>: Pause\n" +
